@@ -7,8 +7,6 @@ namespace SerialDriverLib
     public delegate void UARTPacketRecvHandler(byte[] sender, UARTEventArgs e);
     public delegate void UARTChannelHandler(int[] sender, UARTEventArgs e);
 
-    public delegate void UnBlockStateHandler(bool IsBlocking);
-
     public delegate void DevConnectedEventHandler(SerialDriver sender, ConnectDevEventArgs e);
     public delegate void AlarmDetectedHandler(SerialDriver sender, bool hasAlarm);
 

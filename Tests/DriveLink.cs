@@ -1,0 +1,70 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Ports;
+using System.Threading;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// A pty pair made with socat: its near end is Port; the far end runs the drive stand-in, or is
+    /// a second pty (PeerPort) that the test itself answers from.
+    /// </summary>
+    public sealed class DriveLink : IDisposable
+    {
+        static int count;
+        readonly Process socat;
+        public readonly string Port, PeerPort, Control;
+
+        public DriveLink(bool drive = true, string port = null)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "og-test-" + Process.GetCurrentProcess().Id);
+            Directory.CreateDirectory(dir);
+            int n = Interlocked.Increment(ref count);
+            Port = port ?? Path.Combine(dir, "ttyUSB" + n);
+            PeerPort = Path.Combine(dir, "peer" + n);
+            Control = Path.Combine(dir, "control" + n);
+            string far = drive
+                ? "EXEC:\"mono " + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Drive.exe") + " --control " + Control + "\""
+                : "pty,raw,echo=0,link=" + PeerPort;
+            socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + Port + " " + far) { UseShellExecute = false });
+            for (int i = 0; i < 100 && !(File.Exists(Port) && (drive || File.Exists(PeerPort))); i++)
+                Thread.Sleep(20);
+        }
+
+        /// <summary>Asks the stand-in to raise an alarm with the given code.</summary>
+        public void RaiseAlarm(int code)
+        {
+            File.WriteAllText(Control + ".tmp", "alarm " + code.ToString("X"));
+            File.Move(Control + ".tmp", Control);
+        }
+
+        public SerialPort OpenPeer()
+        {
+            var peer = new SerialPort(PeerPort) { ReadTimeout = 2000 };
+            peer.Open();
+            return peer;
+        }
+
+        public static bool WaitFor(Func<bool> condition, int ms = 3000)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.ElapsedMilliseconds > ms)
+                    return false;
+                Thread.Sleep(10);
+            }
+            return true;
+        }
+
+        public void Dispose()
+        {
+            try { socat.Kill(); } catch (InvalidOperationException) { }
+            socat.WaitForExit();
+        }
+    }
+}

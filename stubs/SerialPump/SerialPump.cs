@@ -1,0 +1,125 @@
+// Stand-in for the Windows serial driver's DataReceived event, which Mono never raises (a gap of
+// Mono on Linux, not of the project). A background thread looks for every open SerialPort held by
+// the open forms or by the given roots and, while one has bytes waiting, raises its DataReceived
+// through SerialPort's own internal OnDataReceived.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO.Ports;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace SerialPump
+{
+    public static class Pump
+    {
+        const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        static readonly MethodInfo OnDataReceived = typeof(SerialPort).GetMethod("OnDataReceived", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(SerialDataReceivedEventArgs) }, null);
+        static readonly List<object> Roots = new List<object>();
+        static Thread thread;
+
+        public static void Start(params object[] roots)
+        {
+            lock (Roots)
+            {
+                Roots.AddRange(roots);
+                if (thread != null)
+                    return;
+                thread = new Thread(Run) { IsBackground = true, Name = "SerialPump" };
+                thread.Start();
+            }
+        }
+
+        static void Run()
+        {
+            var args = (SerialDataReceivedEventArgs)Activator.CreateInstance(typeof(SerialDataReceivedEventArgs), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { SerialData.Chars }, null);
+            while (true)
+            {
+                Thread.Sleep(5);
+                foreach (SerialPort port in FindPorts())
+                {
+                    try
+                    {
+                        if (port.IsOpen && port.BytesToRead > 0)
+                            OnDataReceived.Invoke(port, new object[] { args });
+                    }
+                    catch (Exception)
+                    {
+                        // The port was closed by its owner meanwhile, as on Windows.
+                    }
+                }
+            }
+        }
+
+        static List<SerialPort> FindPorts()
+        {
+            var found = new List<SerialPort>();
+            var seen = new HashSet<object>(new ByReference());
+            var queue = new Queue<object>();
+            lock (Roots)
+                Roots.ForEach(queue.Enqueue);
+            try
+            {
+                foreach (Form form in Application.OpenForms)
+                    queue.Enqueue(form);
+            }
+            catch (InvalidOperationException) { }
+
+            for (int depth = 0; depth < 8 && queue.Count > 0; depth++)
+            {
+                var next = new Queue<object>();
+                foreach (object o in queue)
+                {
+                    if (o == null || !seen.Add(o))
+                        continue;
+                    if (o is SerialPort)
+                        found.Add((SerialPort)o);
+                    else if (o is IEnumerable && !(o is string) && IsFramework(o.GetType()))
+                    {
+                        try
+                        {
+                            foreach (object item in (IEnumerable)o)
+                                if (item != null && !item.GetType().IsPrimitive)
+                                    next.Enqueue(item is DictionaryEntry ? ((DictionaryEntry)item).Value : Value(item));
+                        }
+                        catch (InvalidOperationException) { }
+                    }
+                    else
+                    {
+                        for (Type t = o.GetType(); t != null && !IsFramework(t); t = t.BaseType)
+                            foreach (FieldInfo f in t.GetFields(Fields))
+                                if (!f.FieldType.IsPrimitive && (f.FieldType == typeof(SerialPort) || !IsFramework(f.FieldType) || typeof(IEnumerable).IsAssignableFrom(f.FieldType) && f.FieldType.Namespace.StartsWith("System.Collections") || f.FieldType.IsArray))
+                                    next.Enqueue(f.GetValue(o));
+                    }
+                }
+                queue = next;
+            }
+
+            return found;
+        }
+
+        static object Value(object item)
+        {
+            Type t = item.GetType();
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(KeyValuePair<,>))
+                return t.GetProperty("Value").GetValue(item, null);
+            return item;
+        }
+
+        static bool IsFramework(Type t)
+        {
+            if (t.IsArray)
+                return true;
+            string name = t.Assembly.GetName().Name;
+            return name == "mscorlib" || name.StartsWith("System") || name.StartsWith("Microsoft") || name == "ZedGraph";
+        }
+
+        class ByReference : IEqualityComparer<object>
+        {
+            public new bool Equals(object a, object b) { return ReferenceEquals(a, b); }
+            public int GetHashCode(object o) { return RuntimeHelpers.GetHashCode(o); }
+        }
+    }
+}
