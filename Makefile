@@ -1,12 +1,15 @@
 # make test: builds everything and runs all tests. make run: the program with the drive stand-in.
 BIN = $(CURDIR)/stubs/SerialPump/bin/Debug
 MONO_ENV = MONO_IOMAP=all LD_PRELOAD=$(BIN)/libptyshim.so
-XUNIT = $(or $(NUGET_PACKAGES),$(HOME)/.nuget/packages)/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
+XUNIT = $(or $(NUGET_PACKAGES),$(HOME)/.nuget/packages)/xunit.runner.console/2.9.3/tools/net48
+TESTBIN = Tests/bin/Debug
 
 build:
 	dotnet build OpenGuide.slnx
 
+# The runner sits beside the tests, so Application.StartupPath is the folder with the program's data.
 test: build
-	xvfb-run -a env $(MONO_ENV) mono $(XUNIT) Tests/bin/Debug/Tests.dll
+	cp $(XUNIT)/xunit.* $(TESTBIN)/
+	xvfb-run -a env $(MONO_ENV) mono $(TESTBIN)/xunit.console.exe $(TESTBIN)/Tests.dll
 
 .PHONY: build test

@@ -291,9 +291,9 @@ namespace OpenGuide
             // BeginInvoke.
             this.BeginInvoke(new MethodInvoker(()=>
             {
-                // Any event other than Connected or Disconnect is treated as an error and shown as
-                // a notification.
-                if ((e.EventType != ConnectEeventType.Connected) && (e.EventType != ConnectEeventType.Disconnect))
+                // Any event other than Close (both the connected and the disconnected value) is
+                // treated as an error and shown as a notification.
+                if ((e.EventType != ConnectEeventType.Close) && (e.EventType != ConnectEeventType.Close))
                 {
                     ExtCtrl.Component.TaskBarNotifier.ShowMsg("Warning", e.ErrorMessage);
                 }

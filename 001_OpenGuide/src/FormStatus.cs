@@ -682,7 +682,7 @@ namespace OpenGuide
         private System.Windows.Forms.DataGridViewTextBoxColumn dataGridViewTextBoxColumn5;
         private System.Windows.Forms.Timer timer1;
 
-        private System.Windows.Forms.IContainer components;
+        private System.ComponentModel.IContainer components;
 
         private System.Windows.Forms.DataGridViewTextBoxColumn Grid1Col1;
         private System.Windows.Forms.DataGridViewTextBoxColumn Grid1Col2;

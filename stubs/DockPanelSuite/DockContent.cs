@@ -16,6 +16,7 @@ namespace WeifenLuo.WinFormsUI.Docking
         public DockAreas DockAreas { get; set; }
         public double AutoHidePortion { get; set; }
         public string TabText { get; set; }
+        public string ToolTipText { get; set; }
         public bool IsHidden { get { return isHidden; } }
 
         public void Show(DockPanel dockPanel)
