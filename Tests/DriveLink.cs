@@ -17,7 +17,7 @@ namespace Tests
     {
         static int count;
         readonly Process socat;
-        public readonly string Port, PeerPort, Control;
+        public readonly string Port, PeerPort, Control, Log;
 
         public DriveLink(bool drive = true, string port = null)
         {
@@ -27,8 +27,9 @@ namespace Tests
             Port = port ?? Path.Combine(dir, "ttyUSB" + n);
             PeerPort = Path.Combine(dir, "peer" + n);
             Control = Path.Combine(dir, "control" + n);
+            Log = Path.Combine(dir, "log" + n);
             string far = drive
-                ? "EXEC:\"mono " + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Drive.exe") + " --control " + Control + "\""
+                ? "EXEC:\"mono " + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Drive.exe") + " --control " + Control + " --log " + Log + "\""
                 : "pty,raw,echo=0,link=" + PeerPort;
             socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + Port + " " + far) { UseShellExecute = false });
             for (int i = 0; i < 100 && !(File.Exists(Port) && (drive || File.Exists(PeerPort))); i++)
@@ -42,6 +43,12 @@ namespace Tests
             File.Move(Control + ".tmp", Control);
         }
 
+        /// <summary>The requests the stand-in has taken, as "R index" or "W index value".</summary>
+        public string[] Requests()
+        {
+            return File.Exists(Log) ? File.ReadAllLines(Log) : new string[0];
+        }
+
         public SerialPort OpenPeer()
         {
             var peer = new SerialPort(PeerPort) { ReadTimeout = 2000 };
@@ -49,6 +56,7 @@ namespace Tests
             return peer;
         }
 
+        /// <summary>Waits for the condition, keeping this thread's windows running.</summary>
         public static bool WaitFor(Func<bool> condition, int ms = 3000)
         {
             var watch = Stopwatch.StartNew();
@@ -56,6 +64,7 @@ namespace Tests
             {
                 if (watch.ElapsedMilliseconds > ms)
                     return false;
+                System.Windows.Forms.Application.DoEvents();
                 Thread.Sleep(10);
             }
             return true;

@@ -1,6 +1,8 @@
 // Stand-in for the docking library's DockContent at the 2.x API (see Skin.cs): a form hosted as a
 // tab of a DockPanel; hiding removes the tab, showing again puts it back, and closing a
 // HideOnClose content hides it. ShowDialog of a content that was never docked is a plain dialog.
+// Mono raises no Enter or Leave for a form inside another window, so the panel raises them when
+// a content is shown, its tab is chosen or one of its controls is entered.
 using System.Windows.Forms;
 
 namespace WeifenLuo.WinFormsUI.Docking
@@ -10,6 +12,7 @@ namespace WeifenLuo.WinFormsUI.Docking
         private TabPage page;
         private DockState state;
         private bool isHidden = true;
+        private bool entered;
 
         public DockPanel DockPanel { get; private set; }
         public bool HideOnClose { get; set; }
@@ -33,6 +36,7 @@ namespace WeifenLuo.WinFormsUI.Docking
                 Dock = DockStyle.Fill;
                 page = new TabPage();
                 page.Controls.Add(this);
+                WatchEnter(this);
             }
             page.Text = string.IsNullOrEmpty(TabText) ? Text : TabText;
             DockPanel = dockPanel;
@@ -40,6 +44,37 @@ namespace WeifenLuo.WinFormsUI.Docking
             isHidden = false;
             dockPanel.Add(this, page, dockState);
             base.Show();
+        }
+
+        private void WatchEnter(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                child.Enter += (s, e) => DockPanel.Activate(this);
+                WatchEnter(child);
+            }
+        }
+
+        internal void SetEntered(bool enter)
+        {
+            if (enter == entered)
+                return;
+            if (enter)
+                OnEnter(System.EventArgs.Empty);
+            else
+                OnLeave(System.EventArgs.Empty);
+        }
+
+        protected override void OnEnter(System.EventArgs e)
+        {
+            entered = true;
+            base.OnEnter(e);
+        }
+
+        protected override void OnLeave(System.EventArgs e)
+        {
+            entered = false;
+            base.OnLeave(e);
         }
 
         public new void Hide()

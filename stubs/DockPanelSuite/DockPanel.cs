@@ -21,6 +21,7 @@ namespace WeifenLuo.WinFormsUI.Docking
         private readonly Panel leftArea = new Panel { Dock = DockStyle.Left, Visible = false };
         private readonly Splitter splitter = new Splitter { Dock = DockStyle.Left, Visible = false };
         private double dockLeftPortion = 0.25;
+        private DockContent activeContent;
 
         public Size DefaultFloatWindowSize { get; set; }
         public double DockBottomPortion { get; set; }
@@ -63,7 +64,21 @@ namespace WeifenLuo.WinFormsUI.Docking
             }
             tabs.SelectedTab = page;
             UpdateLeftArea();
-            content.Focus();
+            Activate(content);
+        }
+
+        /// <summary>
+        /// Makes the content the active one: the one before it leaves, it enters.
+        /// </summary>
+        internal void Activate(DockContent content)
+        {
+            if (activeContent == content)
+                return;
+            if (activeContent != null)
+                activeContent.SetEntered(false);
+            activeContent = content;
+            if (content != null)
+                content.SetEntered(true);
         }
 
         internal void Remove(TabPage page)
@@ -71,6 +86,8 @@ namespace WeifenLuo.WinFormsUI.Docking
             var tabs = page.Parent as TabControl;
             if (tabs != null)
                 tabs.TabPages.Remove(page);
+            if (activeContent != null && activeContent.Parent == page)
+                Activate(null);
             UpdateLeftArea();
         }
 
@@ -96,7 +113,7 @@ namespace WeifenLuo.WinFormsUI.Docking
         {
             DockContent content = ContentOf(((TabControl)sender).SelectedTab);
             if (content != null)
-                content.Focus();
+                Activate(content);
         }
     }
 }

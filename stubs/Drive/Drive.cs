@@ -1,6 +1,7 @@
 // Stand-in for the servo drive (a device that is not here). It speaks the drive's side of
 // ../shared/protocol.md on its standard input and output, which socat joins to a pseudo-terminal
-// (drive.sh). A test raises an alarm by writing "alarm <hex code>" to the file named by --control.
+// (drive.sh). A test raises an alarm by writing "alarm <hex code>" to the file named by --control;
+// --log FILE records every parameter request as "R index" or "W index value" (hex index).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,12 +20,17 @@ namespace Drive
             { 0x0C3C, 0 }, { 0x0D20, 0 }, { 0x0D00, 10203005 }, { 0x200B, 0x1000 },
         };
         static bool Alarm;
+        static StreamWriter Log;
 
         static void Main(string[] args)
         {
             int c = Array.IndexOf(args, "--control");
             if (c >= 0)
                 new Thread(() => WatchControl(args[c + 1])) { IsBackground = true }.Start();
+
+            int l = Array.IndexOf(args, "--log");
+            if (l >= 0)
+                Log = new StreamWriter(args[l + 1], true) { AutoFlush = true };
 
             var input = Console.OpenStandardInput();
             var rx = new List<byte>();
@@ -68,6 +74,8 @@ namespace Drive
                     int value = wide ? rx[p + 2] | rx[p + 3] << 8 | rx[p + 4] << 16 | rx[p + 5] << 24 : (short)(rx[p + 2] | rx[p + 3] << 8);
                     if (mode == 0x20)
                         Write(index, value);
+                    if (Log != null)
+                        Log.WriteLine(mode == 0x20 ? "W {0:X4} {1}" : "R {0:X4}", index, value);
                     int answer;
                     Param.TryGetValue(index, out answer);
                     reply.AddRange(new[] { (byte)index, (byte)(index >> 8), (byte)answer, (byte)(answer >> 8), (byte)(answer >> 16), (byte)(answer >> 24) });
@@ -82,7 +90,8 @@ namespace Drive
 
         static void Write(int index, int value)
         {
-            Param[index] = value;
+            // The permission password reads back 1 once the right number is written.
+            Param[index] = index == 0x0F00 ? (value == 5566 ? 1 : 0) : value;
             if (index == 0x0F42 && value == 1)
             {
                 Alarm = false;

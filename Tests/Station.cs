@@ -1,0 +1,94 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using OpenGuide;
+using SerialDriverLib;
+
+namespace Tests
+{
+    /// <summary>
+    /// A DrvResource connected through a COMPort to the drive stand-in, with the drive's answers
+    /// stored on the window thread as FormMain does.
+    /// </summary>
+    public sealed class Station : IDisposable
+    {
+        public readonly DriveLink Link = new DriveLink();
+        public readonly DrvResource Drv = new DrvResource();
+        readonly Form host = new Form();
+
+        public Station()
+        {
+            host.CreateControl();
+            var handle = host.Handle;
+            Drv.Servo.AddDevice(COMPort.DevName, new COMPort());
+            var rs232 = (COMPort)Drv.Servo.SelectDev(COMPort.DevName);
+            rs232.PortName = Link.Port;
+            rs232.BaudRate = 115200;
+            Drv.Servo.RecvParameters += (data, e) => host.BeginInvoke(new Action(() => { foreach (var d in data) Drv.SyncUpdateParam(d); }));
+            SerialPump.Pump.Start(Drv.Servo);
+            Drv.Servo.Connect();
+            DriveLink.WaitFor(() => Drv.DrvIsConnected);
+        }
+
+        /// <summary>Shows a window docked in a main window, as FormMain shows it.</summary>
+        public T Dock<T>(T content) where T : WeifenLuo.WinFormsUI.Docking.DockContent
+        {
+            var panel = new WeifenLuo.WinFormsUI.Docking.DockPanel { Dock = DockStyle.Fill };
+            host.Controls.Add(panel);
+            host.Show();
+            content.Show(panel);
+            Application.DoEvents();
+            return content;
+        }
+
+        /// <summary>A GUIResource whose strips and buttons stand alone.</summary>
+        public static GUIResource Gui()
+        {
+            var gui = new GUIResource();
+            foreach (var field in typeof(GUIResource).GetFields())
+                field.SetValue(gui, Activator.CreateInstance(field.FieldType));
+            return gui;
+        }
+
+        /// <summary>The parameter writes the stand-in has taken, as "index value".</summary>
+        public string[] Writes()
+        {
+            return Link.Requests().Where(r => r.StartsWith("W ")).Select(r => r.Substring(2)).ToArray();
+        }
+
+        public static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true).Single();
+        }
+
+        /// <summary>Runs act on the next modal window that opens on this thread.</summary>
+        public static void OnDialog(Action<Form> act)
+        {
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().ToList().LastOrDefault(f => f.Modal);
+                if (dialog == null)
+                    return;
+                timer.Dispose();
+                act(dialog);
+            };
+            timer.Start();
+        }
+
+        /// <summary>Answers a file dialog with the given path.</summary>
+        public static void ChooseFile(Form dialog, string path)
+        {
+            ComboBox name = dialog.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown);
+            name.Text = path;
+            ((IButtonControl)dialog.AcceptButton).PerformClick();
+        }
+
+        public void Dispose()
+        {
+            Drv.Servo.Disconnect();
+            host.Dispose();
+            Link.Dispose();
+        }
+    }
+}
