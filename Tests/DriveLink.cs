@@ -32,7 +32,8 @@ namespace Tests
                 ? "EXEC:\"mono " + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Drive.exe") + " --control " + Control + " --log " + Log + "\""
                 : "pty,raw,echo=0,link=" + PeerPort;
             socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + Port + " " + far) { UseShellExecute = false });
-            for (int i = 0; i < 100 && !(File.Exists(Port) && (drive || File.Exists(PeerPort))); i++)
+            // The stand-in is ready once it has opened its log.
+            for (int i = 0; i < 250 && !(File.Exists(Port) && File.Exists(drive ? Log : PeerPort)); i++)
                 Thread.Sleep(20);
         }
 

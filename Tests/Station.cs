@@ -23,7 +23,7 @@ namespace Tests
             Drv.Servo.AddDevice(COMPort.DevName, new COMPort());
             var rs232 = (COMPort)Drv.Servo.SelectDev(COMPort.DevName);
             rs232.PortName = Link.Port;
-            rs232.BaudRate = 115200;
+            rs232.BaudRate = 921600;
             Drv.Servo.RecvParameters += (data, e) => host.BeginInvoke(new Action(() => { foreach (var d in data) Drv.SyncUpdateParam(d); }));
             SerialPump.Pump.Start(Drv.Servo);
             Drv.Servo.Connect();
@@ -74,6 +74,13 @@ namespace Tests
                 act(dialog);
             };
             timer.Start();
+        }
+
+        /// <summary>The text of an open message box (Mono's message box draws it itself).</summary>
+        public static string MessageText(Form box)
+        {
+            var text = box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            return text == null ? null : (string)text.GetValue(box);
         }
 
         /// <summary>Answers a file dialog with the given path.</summary>

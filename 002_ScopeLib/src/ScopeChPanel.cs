@@ -71,6 +71,9 @@ namespace ScopeLib
         public ScopeChPanel()
         {
             InitializeComponent();
+            // The panels share one MappingParam; their own binding context keeps each selection
+            // apart.
+            comboBoxSource.BindingContext = new BindingContext();
         }
 
         /// <summary>

@@ -10,12 +10,25 @@ namespace ExtMathLib
         /// </summary>
         public static void FFT(double[] data, int n)
         {
-            var re = new double[n];
             var im = new double[n];
+            FFT(data, im, n);
+            for (int k = 0; k < n; k++)
+                data[k] = Math.Sqrt(data[k] * data[k] + im[k] * im[k]);
+        }
+
+        /// <summary>
+        /// Radix-2 FFT of the n complex samples re[k] + i im[k], n a power of two, in place.
+        /// </summary>
+        public static void FFT(double[] re, double[] im, int n)
+        {
             for (int i = 0, j = 0; i < n; i++)
             {
-                re[j] = data[i];
-                // j is i with its bits reversed.
+                if (i < j)
+                {
+                    double t = re[i]; re[i] = re[j]; re[j] = t;
+                    t = im[i]; im[i] = im[j]; im[j] = t;
+                }
+                // j runs through i's bit-reversed values.
                 int bit = n >> 1;
                 for (; bit > 0 && (j & bit) != 0; bit >>= 1)
                     j ^= bit;
@@ -37,9 +50,6 @@ namespace ExtMathLib
                         im[a] += ti;
                     }
             }
-
-            for (int k = 0; k < n; k++)
-                data[k] = Math.Sqrt(re[k] * re[k] + im[k] * im[k]);
         }
     }
 }

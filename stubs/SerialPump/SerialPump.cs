@@ -6,6 +6,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO.Ports;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
@@ -35,10 +36,14 @@ namespace SerialPump
         static void Run()
         {
             var args = (SerialDataReceivedEventArgs)Activator.CreateInstance(typeof(SerialDataReceivedEventArgs), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { SerialData.Chars }, null);
-            while (true)
+            List<SerialPort> ports = new List<SerialPort>();
+            for (int tick = 0; ; tick++)
             {
-                Thread.Sleep(5);
-                foreach (SerialPort port in FindPorts())
+                Thread.Sleep(2);
+                // The ports are looked for again every 100 ms; between, the ones found are polled.
+                if (tick % 50 == 0)
+                    ports = FindPorts();
+                foreach (SerialPort port in ports)
                 {
                     try
                     {
@@ -90,7 +95,7 @@ namespace SerialPump
                     {
                         for (Type t = o.GetType(); t != null && !IsFramework(t); t = t.BaseType)
                             foreach (FieldInfo f in t.GetFields(Fields))
-                                if (!f.FieldType.IsPrimitive && (f.FieldType == typeof(SerialPort) || !IsFramework(f.FieldType) || typeof(IEnumerable).IsAssignableFrom(f.FieldType) && f.FieldType.Namespace.StartsWith("System.Collections") || f.FieldType.IsArray))
+                                if (f.FieldType == typeof(SerialPort) || !IsFramework(f.FieldType) || Holds(f.FieldType))
                                     next.Enqueue(f.GetValue(o));
                     }
                 }
@@ -98,6 +103,17 @@ namespace SerialPump
             }
 
             return found;
+        }
+
+        /// <summary>
+        /// An array or collection whose items can be objects; one of numbers holds no port.
+        /// </summary>
+        static bool Holds(Type t)
+        {
+            if (t.IsArray)
+                return !t.GetElementType().IsPrimitive;
+            return typeof(IEnumerable).IsAssignableFrom(t) && t.Namespace.StartsWith("System.Collections")
+                && !t.GetGenericArguments().Any(a => a.IsPrimitive);
         }
 
         static object Value(object item)
