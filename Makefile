@@ -12,4 +12,9 @@ test: build
 	cp $(XUNIT)/xunit.* $(TESTBIN)/
 	xvfb-run -a env $(MONO_ENV) mono $(TESTBIN)/xunit.console.exe $(TESTBIN)/Tests.dll
 
-.PHONY: build test
+# The drive stand-in on /dev/ttyUSB0 (socat + stubs/Drive), then the program through its launcher.
+run: build
+	stubs/drive.sh /dev/ttyUSB0 & trap 'kill $$!' EXIT; sleep 1; \
+	cd 001_OpenGuide/bin/Debug && env $(MONO_ENV) mono OpenGuideLauncher.exe
+
+.PHONY: build test run

@@ -126,10 +126,13 @@ namespace Tests
 
                 Form message = null;
                 Assert.True(DriveLink.WaitFor(() => (message = Application.OpenForms.Cast<Form>().ToList()
-                    .FirstOrDefault(f => Station.MessageText(f) != null)) != null, 90000));
+                    .FirstOrDefault(f => Station.MessageText(f) != null)) != null, 90000), string.Join(";", st.Link.Requests().Where(r => r[0] == 'W')));
                 Assert.Equal("Compensation is successful", Station.MessageText(message));
                 message.BeginInvoke(new Action(message.Close));
                 Assert.Contains("0F10 0", st.Writes());
+                var flow = Field<System.Threading.Thread>(sinErr, "m_BigwaveCompensationThread");
+                Assert.True(DriveLink.WaitFor(() => flow == null || !flow.IsAlive));
+                sinErr.Close();
             }
         }
 

@@ -35,6 +35,9 @@ namespace OpenGuide
 
         public DrvResource()
         {
+            // After the link is up, the driver reads these first; the drive's version is among
+            // them so the main window can show it.
+            DevCollection.FirstReadIndices = new ushort[] { 1000, 2031, ParamIdx.DrvVer };
             ParamSet.ReadXml(Application.StartupPath + @"\ParamTable.xml");
             ParamTable = ParamSet.Tables["Item"];
             foreach (DataRowView row in ParamTable.DefaultView)

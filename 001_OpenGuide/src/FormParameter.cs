@@ -37,6 +37,13 @@ namespace OpenGuide
             this.listBoxGroup.DataSource = this.GroupView;
             this.OpenFile.Filter = this.SaveFile.Filter = "Parameter Files(*.xml)|*.xml";
             this.OpenFile.InitialDirectory = this.SaveFile.InitialDirectory = Application.StartupPath;
+            ExtCtrl.Data.LanguageRes.CurrentCultureUIChanged += new EventHandler(CultureUIChangedEvent);
+        }
+
+        private void CultureUIChangedEvent(object sender, EventArgs e)
+        {
+            // The group names are drawn again in the new language.
+            this.listBoxGroup.Refresh();
         }
 
         private void listBoxGroup_Format(object sender, ListControlConvertEventArgs e)

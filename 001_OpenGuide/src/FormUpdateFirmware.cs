@@ -693,7 +693,7 @@ namespace OpenGuide
         {
             if (BootFromSCI) {
                 switch (LCDriver.UnBlockState) {
-                    case UnBlockState.Write:
+                    case UnBlockState.End:
                         if (progressBar1.Value != progressBar1.Maximum) {
                             UploadLoader();
                         } else {
@@ -701,7 +701,7 @@ namespace OpenGuide
                             InitStep12();
                         }
                         break;
-                    case UnBlockState.Read:
+                    case UnBlockState.Progress:
                         UploadLoader();
                         break;
                     default:
@@ -831,13 +831,13 @@ namespace OpenGuide
         private void HandleStep13()
         {
             switch (LCDriver.UnBlockState) {
-                case UnBlockState.BlockTimeout:
-                case UnBlockState.BlockError:
+                case UnBlockState.TimeOut:
+                case UnBlockState.Fail:
                     InitStep90();
                     InfoTextBox.SelectionColor = Color.DarkRed;
                     InfoTextBox.AppendText(LCDriver.ErrorMessage + Environment.NewLine);
                     break;
-                case UnBlockState.UnBlockOK:
+                case UnBlockState.End:
                     if (progressBar1.Value == progressBar1.Maximum) {
                         if (LCDriver.FUL_GetNonReturnLength() == 0) {
                             callFinishBurnIn = true;
@@ -846,10 +846,10 @@ namespace OpenGuide
                         UploadImagePacket();
                     }
                     break;
-                case UnBlockState.UnBlockTimeout:
+                case UnBlockState.Progress:
                     UploadImagePacket();
                     break;
-                case UnBlockState.UnBlockPatch:
+                case UnBlockState.Loss:
                     PatchLossPacket();
                     break;
             }

@@ -23,7 +23,8 @@ namespace ExtCtrl.Data
 
         /// <summary>
         /// Sets the UI culture ("en", "zh-TW", "zh-CN") and takes the texts of the control, its
-        /// children and its menu and tool strip items from the control's resources.
+        /// children, its menu and tool strip items and its tree nodes from the control's
+        /// resources.
         /// </summary>
         public static void Apply(Control control, string language)
         {
@@ -48,9 +49,13 @@ namespace ExtCtrl.Data
             foreach (Control child in parent.Controls)
             {
                 ApplyText(resources, child, child.Name);
+                // A status bar's texts follow the program's state, not the language.
                 var strip = child as ToolStrip;
-                if (strip != null)
+                if (strip != null && !(strip is StatusStrip))
                     ApplyItems(resources, strip.Items);
+                var tree = child as TreeView;
+                if (tree != null)
+                    ApplyNodes(resources, tree.Nodes);
                 if (child is UserControl)
                     Relabel(child);
                 else
@@ -71,6 +76,17 @@ namespace ExtCtrl.Data
                 var menu = item as ToolStripDropDownItem;
                 if (menu != null)
                     ApplyItems(resources, menu.DropDownItems);
+            }
+        }
+
+        private static void ApplyNodes(ComponentResourceManager resources, TreeNodeCollection nodes)
+        {
+            foreach (TreeNode node in nodes)
+            {
+                string text = resources.GetString(node.Name + ".Text");
+                if (text != null)
+                    node.Text = text;
+                ApplyNodes(resources, node.Nodes);
             }
         }
 

@@ -7,7 +7,7 @@ namespace ExtCtrl.Component
 {
     /// <summary>
     /// A label of numbered lines (its Text split at line breaks, line 0 first), each with its own
-    /// colour, drawn RowPitch line heights apart.
+    /// colour, drawn RowPitch line heights apart and without the indentation of the text.
     /// </summary>
     public class RichLable : Label
     {
@@ -50,7 +50,7 @@ namespace ExtCtrl.Component
                 Color color;
                 if (!lineColor.TryGetValue(i, out color))
                     color = ForeColor;
-                TextRenderer.DrawText(e.Graphics, lines[i], Font, new Point(Padding.Left, (int)y), color, TextFormatFlags.ExpandTabs | TextFormatFlags.NoPrefix);
+                TextRenderer.DrawText(e.Graphics, lines[i].TrimStart(), Font, new Point(Padding.Left, (int)y), color, TextFormatFlags.ExpandTabs | TextFormatFlags.NoPrefix);
                 y += Font.Height * rowPitch;
             }
         }

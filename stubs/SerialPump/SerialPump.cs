@@ -79,24 +79,13 @@ namespace SerialPump
                 {
                     if (o == null || !seen.Add(o))
                         continue;
-                    if (o is SerialPort)
-                        found.Add((SerialPort)o);
-                    else if (o is IEnumerable && !(o is string) && IsFramework(o.GetType()))
+                    try
                     {
-                        try
-                        {
-                            foreach (object item in (IEnumerable)o)
-                                if (item != null && !item.GetType().IsPrimitive)
-                                    next.Enqueue(item is DictionaryEntry ? ((DictionaryEntry)item).Value : Value(item));
-                        }
-                        catch (InvalidOperationException) { }
+                        Visit(o, found, next);
                     }
-                    else
+                    catch (Exception)
                     {
-                        for (Type t = o.GetType(); t != null && !IsFramework(t); t = t.BaseType)
-                            foreach (FieldInfo f in t.GetFields(Fields))
-                                if (f.FieldType == typeof(SerialPort) || !IsFramework(f.FieldType) || Holds(f.FieldType))
-                                    next.Enqueue(f.GetValue(o));
+                        // An object that changes or fails while it is looked at is passed over.
                     }
                 }
                 queue = next;
@@ -112,8 +101,27 @@ namespace SerialPump
         {
             if (t.IsArray)
                 return !t.GetElementType().IsPrimitive;
-            return typeof(IEnumerable).IsAssignableFrom(t) && t.Namespace.StartsWith("System.Collections")
+            return typeof(IEnumerable).IsAssignableFrom(t) && (t.Namespace ?? "").StartsWith("System.Collections")
                 && !t.GetGenericArguments().Any(a => a.IsPrimitive);
+        }
+
+        static void Visit(object o, List<SerialPort> found, Queue<object> next)
+        {
+            if (o is SerialPort)
+                found.Add((SerialPort)o);
+            else if (o is IEnumerable && !(o is string) && IsFramework(o.GetType()))
+            {
+                foreach (object item in (IEnumerable)o)
+                    if (item != null && !item.GetType().IsPrimitive)
+                        next.Enqueue(item is DictionaryEntry ? ((DictionaryEntry)item).Value : Value(item));
+            }
+            else
+            {
+                for (Type t = o.GetType(); t != null && !IsFramework(t); t = t.BaseType)
+                    foreach (FieldInfo f in t.GetFields(Fields))
+                        if (f.FieldType == typeof(SerialPort) || !IsFramework(f.FieldType) || Holds(f.FieldType))
+                            next.Enqueue(f.GetValue(o));
+            }
         }
 
         static object Value(object item)
