@@ -10,7 +10,8 @@ build:
 # The runner sits beside the tests, so Application.StartupPath is the folder with the program's data.
 test: build
 	cp $(XUNIT)/xunit.* $(TESTBIN)/
-	xvfb-run -a env $(MONO_ENV) mono $(TESTBIN)/xunit.console.exe $(TESTBIN)/Tests.dll
+	cp -r 001_OpenGuide/bin/Debug/Tool $(TESTBIN)/
+	xvfb-run -a env $(MONO_ENV) mono $(TESTBIN)/xunit.console.exe $(TESTBIN)/Tests.dll -noappdomain
 
 # The drive stand-in on /dev/ttyUSB0 (socat + stubs/Drive), then the program through its launcher.
 run: build

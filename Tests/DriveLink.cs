@@ -40,8 +40,15 @@ namespace Tests
         /// <summary>Asks the stand-in to raise an alarm with the given code.</summary>
         public void RaiseAlarm(int code)
         {
-            File.WriteAllText(Control + ".tmp", "alarm " + code.ToString("X"));
+            Command("alarm " + code.ToString("X"));
+        }
+
+        /// <summary>Gives the stand-in a command through its control file.</summary>
+        public void Command(string command)
+        {
+            File.WriteAllText(Control + ".tmp", command);
             File.Move(Control + ".tmp", Control);
+            WaitFor(() => !File.Exists(Control));
         }
 
         /// <summary>The requests the stand-in has taken, as "R index" or "W index value".</summary>

@@ -82,7 +82,7 @@ namespace Tests
                 Assert.False(main.Windows["Parameter"].IsHidden);
 
                 main.Connect();
-                Assert.True(DriveLink.WaitFor(() => main.Drv.DrvIsConnected));
+                Assert.True(DriveLink.WaitFor(() => main.State.Text == "On-Line"));
                 foreach (var item in new[] { "menuStripUpdateFW", "menuStripUpdateEnc", "menuStripAbout" })
                 {
                     string opened = null;
@@ -162,7 +162,7 @@ namespace Tests
             using (var main = new MainWindow())
             {
                 main.Connect();
-                Assert.True(DriveLink.WaitFor(() => main.Drv.DrvIsConnected));
+                Assert.True(DriveLink.WaitFor(() => main.State.Text == "On-Line"));
                 main.Click("toolStripStatus");
                 Assert.True(DriveLink.WaitFor(() => Equals(main.Drv.ParamDict[0x0E00]["Value"], 310)));
 
@@ -183,7 +183,7 @@ namespace Tests
             using (var main = new MainWindow())
             {
                 main.Connect();
-                Assert.True(DriveLink.WaitFor(() => main.Drv.DrvIsConnected));
+                Assert.True(DriveLink.WaitFor(() => main.State.Text == "On-Line"));
                 string opened = null;
                 Station.OnDialog(d => { opened = d.GetType().Name; d.Close(); });
                 main.Click("TSBtnDev_PermPW");

@@ -61,13 +61,19 @@ namespace Tests
             return (T)parent.Controls.Find(name, true).Single();
         }
 
-        /// <summary>Runs act on the next modal window that opens on this thread.</summary>
+        /// <summary>
+        /// Runs act on the next modal window that opens on this thread within 30 s.
+        /// </summary>
         public static void OnDialog(Action<Form> act)
         {
+            var open = Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList();
             var timer = new Timer { Interval = 100 };
+            int ticks = 0;
             timer.Tick += (s, e) =>
             {
-                Form dialog = Application.OpenForms.Cast<Form>().ToList().LastOrDefault(f => f.Modal);
+                if (++ticks > 300)
+                    timer.Dispose();
+                Form dialog = Application.OpenForms.Cast<Form>().ToList().LastOrDefault(f => f.Modal && !open.Contains(f));
                 if (dialog == null)
                     return;
                 timer.Dispose();
@@ -86,7 +92,9 @@ namespace Tests
         /// <summary>Answers a file dialog with the given path.</summary>
         public static void ChooseFile(Form dialog, string path)
         {
-            ComboBox name = dialog.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown);
+            ComboBox name = dialog.Controls.OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown);
+            if (name == null)
+                throw new InvalidOperationException("not a file dialog: " + dialog.Text + " " + MessageText(dialog));
             name.Text = path;
             ((IButtonControl)dialog.AcceptButton).PerformClick();
         }

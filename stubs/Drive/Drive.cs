@@ -1,6 +1,7 @@
 // Stand-in for the servo drive (a device that is not here). It speaks the drive's side of
 // ../shared/protocol.md on its standard input and output, which socat joins to a pseudo-terminal
-// (drive.sh). A test raises an alarm by writing "alarm <hex code>" to the file named by --control;
+// (drive.sh). A test raises an alarm by writing "alarm <hex code>" to the file named by --control
+// ("imagefail": the encoder's image check fails from then on);
 // --log FILE records every parameter request as "R index" or "W index value" (hex index).
 // While the scope is enabled it streams the sources of its enabled channels: motor speed and
 // angle follow the jog, motor current is a 50 Hz sine. The encoders' word memories answer the
@@ -29,6 +30,7 @@ namespace Drive
         static readonly List<int> KeyWrites = new List<int>();
         static bool Alarm;
         static byte Station = 1;
+        static bool ImageFails;
         static StreamWriter Log;
 
         static void Main(string[] args)
@@ -115,6 +117,15 @@ namespace Drive
                 KeyWrites.Add(value);
                 if (value == 5566 && KeyWrites.Count >= 3 && KeyWrites[KeyWrites.Count - 3] == 520 && KeyWrites[KeyWrites.Count - 2] == 550)
                     Param[index] = 3;
+            }
+            else if (index == 0x0C3C)
+            {
+                // Encoder update: 30 ends the upload and the image is checked at once (0x1000 good,
+                // 0x8000 failed); 31 starts the update, which is done at once (0).
+                if (value == 30)
+                    Param[index] = ImageFails ? 0x8000 : 0x1000;
+                else if (value == 31)
+                    Param[index] = 0;
             }
             else if (index == 0x0F69)
             {
@@ -232,6 +243,8 @@ namespace Drive
                     continue;
                 string[] words = File.ReadAllText(path).Split();
                 File.Delete(path);
+                if (words[0] == "imagefail")
+                    ImageFails = true;
                 if (words[0] == "alarm")
                     lock (Param)
                     {
