@@ -11,7 +11,7 @@ build:
 test: build
 	cp $(XUNIT)/xunit.* $(TESTBIN)/
 	cp -r 001_OpenGuide/bin/Debug/Tool $(TESTBIN)/
-	xvfb-run -a env $(MONO_ENV) mono $(TESTBIN)/xunit.console.exe $(TESTBIN)/Tests.dll -noappdomain
+	xvfb-run -a env $(MONO_ENV) sh Tests/run-tests.sh mono $(TESTBIN)/xunit.console.exe $(TESTBIN)/Tests.dll -noappdomain
 
 # The drive stand-in on /dev/ttyUSB0 (socat + stubs/Drive), then the program through its launcher.
 run: build
