@@ -49,14 +49,14 @@ namespace Tests
                 };
 
                 Assert.Equal("14:", update());
-                var writes = main.Drv.Servo == null ? null : link.Requests().Where(r => r.StartsWith("W 0C3")).ToList();
+                var writes = link.Requests().Where(r => r.StartsWith("W 0C3")).ToList();
                 Assert.Equal("W 0C3C 29", writes.First());
                 Assert.Equal(new[] { "W 0C3C 30", "W 0C3C 31" }, writes.Skip(writes.Count - 2));
                 // Each of the 20 words goes twice, as (word << 16) | index.
                 var words = writes.Where(w => w.StartsWith("W 0C3E")).Select(w => int.Parse(w.Substring(7))).ToList();
                 Assert.Equal(40, words.Count);
                 Assert.Equal(Enumerable.Range(0, 20).SelectMany(i => new[] { i, i }), words.Select(w => w & 0xFFFF));
-                Assert.Equal((7 << 8 | 0) , words[0] >> 16 & 0xFFFF);
+                Assert.Equal(0x0700, words[0] >> 16 & 0xFFFF);
 
                 link.Command("imagefail");
                 Assert.Contains("Image check failed - 0x8000", update());
