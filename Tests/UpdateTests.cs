@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using ExtCtrl.Component;
+using ICSharpCode.SharpZipLib.Zip;
 using OpenGuide;
 using Xunit;
 
@@ -14,6 +15,106 @@ namespace Tests
         static int StepNo(Form form)
         {
             return (int)form.GetType().GetField("StepNo", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+        }
+
+        static readonly byte[] Cpu1 = Enumerable.Range(0, 200).Select(i => (byte)(i * 3)).ToArray();
+        static readonly byte[] Cpu2 = Enumerable.Range(0, 100).Select(i => (byte)(255 - i)).ToArray();
+
+        /// <summary>
+        /// Runs Help > Firmware Update on the drive's port for the target (null: the first, the
+        /// drive), with an update package named after the drive + suffix, version 1.1.0, whose two
+        /// units hold Cpu1 and Cpu2 under the keys; corrupt changes one byte of the zip. Returns the
+        /// window's last step, title and messages.
+        /// </summary>
+        static string UpdateFirmware(MainWindow main, string target, string suffix, string key1, string key2, bool corrupt = false)
+        {
+            string package = Path.Combine(Path.GetTempPath(), "og-fw-" + Guid.NewGuid() + ".zip"), result = null;
+            Station.OnDialog(d =>
+            {
+                // The drive's mode is shown once it has been checked.
+                DriveLink.WaitFor(() => Station.Find<RichTextBox>(d, "InfoTextBox").Text.Contains(" Mode"), 20000);
+                Station.Find<ComboBox>(d, "comboBox1").SelectedItem = "/dev/ttyUSB0";
+                var targets = Station.Find<ComboBox>(d, "comboBox2");
+                if (target != null)
+                {
+                    // The bootloader target warns first.
+                    Station.OnDialog(box => box.DialogResult = DialogResult.OK);
+                    targets.SelectedItem = target;
+                }
+                string xml = "<Root><Install name=\"" + targets.Items[0] + suffix + "\" version=\"1.1.0\"/><Module version=\"1.1.0\">" +
+                    "<Unit key=\"" + key1 + "\" filename=\"cpu01.out\" version=\"1.1.0\"/><Unit key=\"" + key2 + "\" filename=\"cpu02.out\" version=\"1.1.0\"/></Module></Root>";
+                using (var zip = new ZipOutputStream(File.Create(package)))
+                    foreach (var entry in new[] { Tuple.Create("OpenInstallerConfigurationFile.xml", System.Text.Encoding.UTF8.GetBytes(xml)), Tuple.Create("cpu01.out", Cpu1), Tuple.Create("cpu02.out", Cpu2) })
+                    {
+                        zip.PutNextEntry(new ZipEntry(entry.Item1));
+                        zip.Write(entry.Item2, 0, entry.Item2.Length);
+                    }
+                if (corrupt)
+                {
+                    // A byte of the first entry's data, after its 64-byte header.
+                    byte[] bytes = File.ReadAllBytes(package);
+                    bytes[80] ^= 0x10;
+                    File.WriteAllBytes(package, bytes);
+                }
+
+                Station.OnDialog(file => Station.ChooseFile(file, package));
+                Station.Find<Button>(d, "btnOpen").PerformClick();
+                Station.Find<Button>(d, "btnNext").PerformClick();
+                // Confirms the package (step 4) or wakes the boot ROM (step 3).
+                if (StepNo(d) == 4 || StepNo(d) == 3)
+                {
+                    Station.Find<Button>(d, "btnNext").PerformClick();
+                    DriveLink.WaitFor(() => StepNo(d) == 20 || StepNo(d) == 90, 60000);
+                }
+                result = StepNo(d) + ":" + Station.Find<RichLable>(d, "PBlabel1").Text + "\n" + Station.Find<RichTextBox>(d, "InfoTextBox").Text;
+                if (StepNo(d) != 20)
+                    Station.OnDialog(box => box.DialogResult = DialogResult.OK);
+                d.Close();
+            });
+            main.Click("menuStripUpdateFW");
+            File.Delete(package);
+            return result;
+        }
+
+        static string Hex(byte[] bytes)
+        {
+            return BitConverter.ToString(bytes).Replace("-", "");
+        }
+
+        [Fact]
+        public void FirmwareUpdateBurnsEveryUnitOfThePackage()
+        {
+            using (var link = new DriveLink(port: "/dev/ttyUSB0"))
+            using (var main = new MainWindow())
+            {
+                main.Connect();
+                Assert.True(DriveLink.WaitFor(() => main.State.Text == "On-Line"));
+
+                Assert.Contains("Finish updating firmware", UpdateFirmware(main, null, "_4in1", "KEY_CPU01", "KEY_CPU02"));
+                Assert.Contains("W 0C60 5550", link.Requests());
+                // Target: slot 0, CPU1 or CPU2, drive board; version: module and unit 1.1.0.
+                Assert.Equal(new[] { "B 01010001 11001100 " + Hex(Cpu1), "B 01020001 11001100 " + Hex(Cpu2) }, link.Requests().Where(r => r.StartsWith("B ")));
+
+                Assert.Contains("Failed to check file CRC", UpdateFirmware(main, null, "_4in1", "KEY_CPU01", "KEY_CPU02", true));
+                Assert.Equal(2, link.Requests().Count(r => r.StartsWith("B ")));
+            }
+        }
+
+        [Fact]
+        public void BootloaderUpdateLoadsBothCpusThroughTheBootRom()
+        {
+            using (var link = new DriveLink(port: "/dev/ttyUSB0"))
+            using (var main = new MainWindow())
+            {
+                main.Connect();
+                Assert.True(DriveLink.WaitFor(() => main.State.Text == "On-Line"));
+
+                Assert.Contains("Finish updating firmware", UpdateFirmware(main, "Bootloader", "_4in1 Bootloader", "MD4_SERVO_LOADER_01_CPU01", "MD4_SERVO_LOADER_01_CPU02"));
+                // Each CPU's boot ROM took its whole loader before the loader burnt the image.
+                string tool = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Tool", "OpenDriveLoader_cpu0");
+                Assert.Equal(new[] { "L " + new FileInfo(tool + "1.b00").Length, "B 01010001 11001100 " + Hex(Cpu1), "L " + new FileInfo(tool + "2.b00").Length, "B 01020001 11001100 " + Hex(Cpu2) },
+                    link.Requests().Where(r => r.StartsWith("B ") || r.StartsWith("L ")));
+            }
         }
 
         [Fact]

@@ -418,7 +418,7 @@ namespace SerialDriverLib
             int startIdx = packetCount * FUL_PacketSize;
             int msgSize = Math.Min(FUL_PacketSize, (data.Count - startIdx));
 
-            TxBuffer.Add(0x55);
+            TxBuffer.Add((byte)0x55);
             //!! Byte size = n x 2 !!
             TxBuffer.Add((byte)(msgSize / 2));
             TxBuffer.Add((byte)(packetCount));

@@ -6,10 +6,15 @@
 // While the scope is enabled it streams the sources of its enabled channels: motor speed and
 // angle follow the jog, motor current is a 50 Hz sine. The encoders' word memories answer the
 // register dialogue.
+// The firmware loader side: writing 0x15AE to 0x0C60 starts the flash loader (FUL commands and
+// data packets; RebootSys goes back to the application); a lone 'A' starts the boot ROM, which
+// echoes the boot table that follows and then runs it, the flash loader. A finished burn-in is
+// logged as "B target version image-bytes" (hex), a loaded boot table as "L bytes".
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 
 namespace Drive
@@ -22,7 +27,7 @@ namespace Drive
             { 0x0020, 0 }, { 0x0021, 0 }, { 0x0022, 0 }, { 0x0035, 1 }, { 0x0100, 100 }, { 0x0101, 15915 },
             { 0x0102, 100 }, { 0x0308, 1 }, { 0x0401, 1 }, { 0x020A, 1 }, { 0x020C, 1 }, { 0x0306, 10 },
             { 0x070E, 8 }, { 0x022A, 0 }, { 0x0900, 13 }, { 0x0902, 131072 }, { 0x0922, 131072 },
-            { 0x0C3C, 0 }, { 0x0D20, 0 }, { 0x0D00, 10203005 }, { 0x200B, 0x1000 },
+            { 0x0C3C, 0 }, { 0x0D20, 0 }, { 0x0D00, 10203005 },
             { 0x0642, 8 }, { 0x0D43, 125 }, { 0x0C01, 1 }, { 0x0E00, 310 },
         };
         // Word memory of encoder 1 and 2; an unwritten word reads its own address.
@@ -32,6 +37,15 @@ namespace Drive
         static byte Station = 1;
         static bool ImageFails;
         static StreamWriter Log;
+
+        // The code that runs: the application (parameter protocol), the boot ROM or the flash loader.
+        enum Mode { App, BootRom, Loader }
+        static Mode Running = Mode.App;
+        static readonly List<byte> BootTable = new List<byte>();
+        static readonly Dictionary<int, byte[]> Packets = new Dictionary<int, byte[]>();
+        static int Target, CodeSize;
+        // Device-info block (parameters 0x2000 on): one drive board in slot 0 with CPU1 and CPU2.
+        static readonly ushort[] DevInfo = MakeDevInfo();
 
         static void Main(string[] args)
         {
@@ -60,6 +74,24 @@ namespace Drive
         /// <summary>Takes one request off the front of rx; false when more bytes are needed.</summary>
         static bool Parse(List<byte> rx)
         {
+            if (Running == Mode.BootRom)
+                return Boot(rx);
+            if (rx.Count > 0 && rx[0] == 'A')
+            {
+                // The boot ROM's autobaud character, echoed.
+                rx.RemoveAt(0);
+                Running = Mode.BootRom;
+                BootTable.Clear();
+                Transmit(new[] { (byte)'A' });
+                return true;
+            }
+            if (rx.Count > 0 && rx[0] == 0x55)
+                return Loader(rx);
+            if (Running == Mode.Loader && rx.Count > 0)
+            {
+                rx.RemoveAt(0);
+                return true;
+            }
             if (rx.Count < 4)
                 return false;
             int mode = rx[0] & 0xE0, count = rx[1] & 0x1F;
@@ -92,6 +124,8 @@ namespace Drive
                         Log.WriteLine(mode == 0x20 ? "W {0:X4} {1}" : "R {0:X4}", index, value);
                     int answer;
                     Param.TryGetValue(index, out answer);
+                    if (index >= 0x2000 && index < 0x2000 + DevInfo.Length)
+                        answer = DevInfo[index - 0x2000];
                     reply.AddRange(new[] { (byte)index, (byte)(index >> 8), (byte)answer, (byte)(answer >> 8), (byte)(answer >> 16), (byte)(answer >> 24) });
                 }
                 reply[1] = (byte)(count | 0x20 | (Alarm ? 0x80 : 0));
@@ -102,8 +136,116 @@ namespace Drive
             return true;
         }
 
+        /// <summary>
+        /// A loader frame: a command (55 25 cmd 0 0 arg crc8, 13 bytes) or data packet n (55 words n
+        /// payload crc8). Only the flash loader answers them.
+        /// </summary>
+        static bool Loader(List<byte> rx)
+        {
+            if (rx.Count < 2)
+                return false;
+            int len = rx[1] == 0x25 ? 13 : 5 + 2 * rx[1];
+            if (rx.Count < len)
+                return false;
+            if (Crc8(rx, len - 1) != rx[len - 1])
+            {
+                rx.RemoveAt(0);
+                return true;
+            }
+            byte[] frame = rx.GetRange(0, len).ToArray();
+            rx.RemoveRange(0, len);
+            if (Running != Mode.Loader)
+                return true;
+
+            int n = frame[2] | frame[3] << 8;
+            if (frame[1] != 0x25)
+            {
+                Packets[n] = frame.Skip(4).Take(len - 5).ToArray();
+                WriteLoader(0x55, 0, frame[2], frame[3], 0, 0, 0, 0);
+                return true;
+            }
+            int arg = BitConverter.ToInt32(frame, 8), answer = 0, error = 0;
+            switch (n)
+            {
+                case 0x0100: // CheckMode: the loader runs
+                case 0x0101: // CheckFinish: erasing and programming are done at once
+                    answer = 1;
+                    break;
+                case 0xF100:
+                    answer = DevInfo[arg & 0x3FF];
+                    break;
+                case 0x0020: // InitBurnIn
+                    Target = arg;
+                    Packets.Clear();
+                    break;
+                case 0x0022: // SetCodeSize
+                    CodeSize = arg;
+                    break;
+                case 0x0021: // FinishBurnIn with the new version
+                    byte[] image = Packets.OrderBy(p => p.Key).SelectMany(p => p.Value).ToArray();
+                    if (image.Length != CodeSize)
+                        error = 131; // code size error
+                    else if (Log != null)
+                        Log.WriteLine("B {0:X8} {1:X8} {2}", Target, arg, BitConverter.ToString(image).Replace("-", ""));
+                    break;
+                case 0x0001: // RebootSys
+                    Running = Mode.App;
+                    break;
+                default:
+                    error = 113; // command error
+                    break;
+            }
+            WriteLoader(0x55, 0, frame[2], frame[3], (byte)error, (byte)(error >> 8), 0, 0, (byte)answer, (byte)(answer >> 8), (byte)(answer >> 16), (byte)(answer >> 24));
+            return true;
+        }
+
+        /// <summary>
+        /// The boot ROM echoes each byte of the boot table and runs the loaded code once the table
+        /// ends: key, 8 reserved words and entry point (22 bytes), then blocks of size (words),
+        /// address (2 words) and data, closed by a block of size 0.
+        /// </summary>
+        static bool Boot(List<byte> rx)
+        {
+            int n = 0;
+            while (n < rx.Count && Running == Mode.BootRom)
+            {
+                BootTable.Add(rx[n++]);
+                for (int p = 22; p + 2 <= BootTable.Count; p += 6 + 2 * (BootTable[p] | BootTable[p + 1] << 8))
+                {
+                    if (p + 2 == BootTable.Count && BootTable[p] == 0 && BootTable[p + 1] == 0)
+                    {
+                        Running = Mode.Loader;
+                        if (Log != null)
+                            Log.WriteLine("L {0}", BootTable.Count);
+                    }
+                }
+            }
+            Transmit(rx.GetRange(0, n).ToArray());
+            rx.RemoveRange(0, n);
+            return rx.Count > 0;
+        }
+
+        static ushort[] MakeDevInfo()
+        {
+            var info = new ushort[0x400];
+            new ushort[] { 0x1000, 0, 0x10, 0x60, 1, 1, 0x20, 0, 2, 0x12, 0, 0x1000 }.CopyTo(info, 0);
+            new ushort[] { 1, 1, 0x1000, 2 }.CopyTo(info, 0x10);
+            for (int c = 0; c < 2; c++)
+            {
+                int at = 0x30 + c * 0x12;
+                info[at] = (ushort)(c + 1);
+                info[at + 1] = 0x1000;
+                string key = "KEY_CPU0" + (c + 1);
+                for (int i = 0; i < key.Length; i++)
+                    info[at + 2 + i / 2] |= (ushort)(key[i] << i % 2 * 8);
+            }
+            return info;
+        }
+
         static void Write(int index, int value)
         {
+            if (index == 0x0C60 && value == 0x15AE)
+                Running = Mode.Loader;
             // The permission password reads back 1 once the right number is written.
             Param[index] = index == 0x0F00 ? (value == 5566 ? 1 : 0) : value;
             if (index == 0x0F42 && value == 1)
@@ -259,11 +401,21 @@ namespace Drive
             int crc = Crc16(packet, packet.Count);
             packet.Add((byte)crc);
             packet.Add((byte)(crc >> 8));
+            Transmit(packet.ToArray());
+        }
+
+        static void WriteLoader(params byte[] frame)
+        {
+            Transmit(frame.Concat(new[] { Crc8(frame, frame.Length) }).ToArray());
+        }
+
+        static void Transmit(byte[] bytes)
+        {
             lock (Output)
             {
                 try
                 {
-                    Output.Write(packet.ToArray(), 0, packet.Count);
+                    Output.Write(bytes, 0, bytes.Length);
                     Output.Flush();
                 }
                 catch (IOException)
@@ -272,6 +424,19 @@ namespace Drive
                     Environment.Exit(0);
                 }
             }
+        }
+
+        /// <summary>CRC-8, polynomial 0x83, start 0, most significant bit first.</summary>
+        static byte Crc8(IList<byte> data, int len)
+        {
+            int crc = 0;
+            for (int i = 0; i < len; i++)
+            {
+                crc ^= data[i];
+                for (int bit = 0; bit < 8; bit++)
+                    crc = ((crc & 0x80) != 0 ? crc << 1 ^ 0x83 : crc << 1) & 0xFF;
+            }
+            return (byte)crc;
         }
 
         /// <summary>CRC-16/MODBUS: reflected polynomial 0xA001, start 0xFFFF.</summary>

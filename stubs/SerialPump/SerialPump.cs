@@ -40,8 +40,9 @@ namespace SerialPump
             for (int tick = 0; ; tick++)
             {
                 Thread.Sleep(2);
-                // The ports are looked for again every 100 ms; between, the ones found are polled.
-                if (tick % 50 == 0)
+                // The ports are looked for again every 20 ms, as a boot ROM answers within 100 ms of
+                // the port's opening; between, the ones found are polled.
+                if (tick % 10 == 0)
                     ports = FindPorts();
                 foreach (SerialPort port in ports)
                 {
@@ -111,9 +112,11 @@ namespace SerialPump
                 found.Add((SerialPort)o);
             else if (o is IEnumerable && !(o is string) && IsFramework(o.GetType()))
             {
-                foreach (object item in (IEnumerable)o)
-                    if (item != null && !item.GetType().IsPrimitive)
-                        next.Enqueue(item is DictionaryEntry ? ((DictionaryEntry)item).Value : Value(item));
+                // A collection of numbers holds no port.
+                if (Holds(o.GetType()))
+                    foreach (object item in (IEnumerable)o)
+                        if (item != null && !item.GetType().IsPrimitive)
+                            next.Enqueue(item is DictionaryEntry ? ((DictionaryEntry)item).Value : Value(item));
             }
             else
             {
