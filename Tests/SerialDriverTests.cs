@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO.Ports;
 using System.Linq;
+using System.Threading.Tasks;
 using SerialDriverLib;
 using Xunit;
 
@@ -116,6 +117,63 @@ namespace Tests
                 for (int i = 0; i < 3; i++)
                     Assert.Equal(new byte[] { 0x01, 0x21, (byte)(i + 1), 0 }, sent.Skip(10 * i).Take(4));
                 servo.Disconnect();
+            }
+        }
+
+        /// <summary>A loader frame with its CRC-8 (polynomial 0x83, start 0) appended.</summary>
+        static byte[] Frame(params byte[] bytes)
+        {
+            int crc = 0;
+            foreach (byte b in bytes)
+            {
+                crc ^= b;
+                for (int bit = 0; bit < 8; bit++)
+                    crc = ((crc & 0x80) != 0 ? crc << 1 ^ 0x83 : crc << 1) & 0xFF;
+            }
+            return bytes.Concat(new[] { (byte)crc }).ToArray();
+        }
+
+        [Fact]
+        public void LoaderResendsLostPacketsAndReportsDriveErrors()
+        {
+            using (var link = new DriveLink(drive: false))
+            using (var peer = link.OpenPeer())
+            {
+                var loader = new LoaderComm { PortName = link.Port, FUL_PacketSize = 4 };
+                SerialPump.Pump.Start(loader);
+                var states = new List<UnBlockState>();
+                loader.UnBlockStateChanged += s => { lock (states) states.Add(s); };
+                Assert.True(loader.Open(921600));
+                var image = Enumerable.Range(0, 16).Select(i => (byte)i).ToList();
+                for (int n = 0; n < 4; n++)
+                    loader.FUL_Write_Unblock(n, image);
+                // Packet n: 55, 2 words, n, its 4 bytes, CRC-8.
+                var sent = new byte[36];
+                for (int n = 0; n < 36; n += peer.Read(sent, n, 36 - n)) { }
+                Assert.Equal(Frame(0x55, 2, 1, 0, 4, 5, 6, 7), sent.Skip(9).Take(9));
+
+                // Packet 1 is not acknowledged: it is reported lost until its acknowledgement comes.
+                foreach (byte n in new byte[] { 0, 2, 3 })
+                    peer.Write(Frame(0x55, 0, n, 0, 0, 0, 0, 0), 0, 9);
+                Assert.True(DriveLink.WaitFor(() => { lock (states) return states.Contains(UnBlockState.Loss); }));
+                Assert.Equal(new[] { 1 }, loader.FUL_LossTable);
+                peer.Write(Frame(0x55, 0, 1, 0, 0, 0, 0, 0), 0, 9);
+                Assert.True(DriveLink.WaitFor(() => { lock (states) return states.Last() == UnBlockState.End; }));
+                Assert.Equal(0, loader.FUL_GetNonReturnLength());
+
+                // A command answered with an error id fails with the error's text.
+                peer.DiscardInBuffer();
+                var drive = Task.Run(() =>
+                {
+                    var command = new byte[13];
+                    for (int n = 0; n < 13; n += peer.Read(command, n, 13 - n)) { }
+                    peer.Write(Frame(0x55, 0, command[2], command[3], 131, 0, 0, 0, 0, 0, 0, 0), 0, 13);
+                });
+                ulong answer;
+                Assert.False(loader.FUL_SendCommand(0x0021, 0x11001100, 2000, out answer));
+                drive.Wait();
+                Assert.Equal("Code size error", loader.ErrorMessage);
+                loader.Close();
             }
         }
     }
