@@ -14,8 +14,12 @@ test: build
 	xvfb-run -a env $(MONO_ENV) sh Tests/run-tests.sh mono $(TESTBIN)/xunit.console.exe $(TESTBIN)/Tests.dll -noappdomain
 
 # The drive stand-in on /dev/ttyUSB0 (socat + stubs/Drive), then the program through its launcher.
+# The firmware loader takes the last port the system lists: in the program's own mount namespace
+# that port is the drive's link too.
 run: build
 	stubs/drive.sh /dev/ttyUSB0 & trap 'kill $$!' EXIT; sleep 1; \
-	cd 001_OpenGuide/bin/Debug && env $(MONO_ENV) mono OpenGuideLauncher.exe
+	last=/dev/$$(ls -U /dev | grep -E '^tty(S|USB|ACM)' | tail -n 1); \
+	cd 001_OpenGuide/bin/Debug && unshare -m sh -c \
+	"[ $$last = /dev/ttyUSB0 ] || mount --bind /dev/ttyUSB0 $$last; exec env $(MONO_ENV) mono OpenGuideLauncher.exe"
 
 .PHONY: build test run

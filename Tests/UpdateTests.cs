@@ -23,17 +23,17 @@ namespace Tests
         /// <summary>
         /// Runs Help > Firmware Update on the drive's port for the target (null: the first, the
         /// drive), with an update package named after the drive + suffix, version 1.1.0, whose two
-        /// units hold Cpu1 and Cpu2 under the keys; corrupt changes one byte of the zip. Returns the
-        /// window's last step, title and messages.
+        /// units hold Cpu1 and Cpu2 under the keys; corrupt changes one byte of the zip; the loader
+        /// is looked for on loaderPort. Returns the window's last step, title and messages.
         /// </summary>
-        static string UpdateFirmware(MainWindow main, string target, string suffix, string key1, string key2, bool corrupt = false)
+        static string UpdateFirmware(MainWindow main, string target, string suffix, string key1, string key2, bool corrupt = false, string loaderPort = "/dev/ttyUSB0")
         {
             string package = Path.Combine(Path.GetTempPath(), "og-fw-" + Guid.NewGuid() + ".zip"), result = null;
             Station.OnDialog(d =>
             {
                 // The drive's mode is shown once it has been checked.
                 DriveLink.WaitFor(() => Station.Find<RichTextBox>(d, "InfoTextBox").Text.Contains(" Mode"), 20000);
-                Station.Find<ComboBox>(d, "comboBox1").SelectedItem = "/dev/ttyUSB0";
+                Station.Find<ComboBox>(d, "comboBox1").SelectedItem = loaderPort;
                 var targets = Station.Find<ComboBox>(d, "comboBox2");
                 if (target != null)
                 {
@@ -97,6 +97,12 @@ namespace Tests
 
                 Assert.Contains("Failed to check file CRC", UpdateFirmware(main, null, "_4in1", "KEY_CPU01", "KEY_CPU02", true));
                 Assert.Equal(2, link.Requests().Count(r => r.StartsWith("B ")));
+
+                // A loader that does not answer: the mode check fails and the window ends at its error.
+                using (new DriveLink(drive: false, port: "/dev/ttyUSB1"))
+                    Assert.StartsWith("90:Error!!!", UpdateFirmware(main, null, "_4in1", "KEY_CPU01", "KEY_CPU02", loaderPort: "/dev/ttyUSB1"));
+                Assert.Equal(2, link.Requests().Count(r => r == "W 0C60 5550"));
+                Assert.True(main.Form.Visible);
             }
         }
 
