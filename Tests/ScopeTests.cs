@@ -104,10 +104,15 @@ namespace Tests
                 var scope = OpenScope(st, gui, 0x0E01, 0x0E01);
                 Capture(scope, gui, 4000);
                 gui.ScopeBtn_Bode.PerformClick();
-                ChQuene[] bode = Station.Find<ScopeScreen>(Field<FormScopeBode>(scope, "FormBode"), "Screen1").ChannelSource;
+                var screen = Station.Find<ScopeScreen>(Field<FormScopeBode>(scope, "FormBode"), "Screen1");
+                ChQuene[] bode = screen.ChannelSource;
                 Assert.True(bode[0].Length > 0);
                 Assert.All(bode[0].YData.Take(bode[0].Length), db => Assert.Equal(0, db, 6));
                 Assert.All(bode[1].YData.Take(bode[1].Length), deg => Assert.Equal(0, deg, 6));
+                // The X axis spans the drawn frequencies, not the scope's time range.
+                var drawn = screen.ChSeries[0];
+                Assert.InRange(drawn[0].X, screen.GraphPane.XAxis.Scale.Min, drawn[drawn.Count - 1].X);
+                Assert.InRange(drawn[drawn.Count - 1].X, drawn[0].X, screen.GraphPane.XAxis.Scale.Max);
             }
         }
 

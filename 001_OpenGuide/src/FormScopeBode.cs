@@ -77,6 +77,9 @@ namespace OpenGuide
                 this.ChFreqSource[0].Add(k * binFreq, 20 * Math.Log10(outMag / inMag));
                 this.ChFreqSource[1].Add(k * binFreq, phase);
             }
+            // The X axis is rescaled from the frequencies, not kept at the time range.
+            this.Screen1.GraphPane.XAxis.Scale.MinAuto = true;
+            this.Screen1.GraphPane.XAxis.Scale.MaxAuto = true;
             ShowCurve();
         }
 
