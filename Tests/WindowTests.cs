@@ -79,7 +79,7 @@ namespace Tests
         }
 
         [Fact]
-        public void AlarmShowsTheCodeAndResetClearsIt()
+        public void AlarmShowsTheHistoryAndResetClearsTheAlarm()
         {
             using (var st = new Station())
             {
@@ -89,10 +89,16 @@ namespace Tests
                 var grid = Station.Find<DataGridView>(form, "dataGridView1");
                 Assert.True(DriveLink.WaitFor(() => Equals(grid[1, 0].FormattedValue, "910")));
                 Assert.Equal("Warning", grid[2, 0].FormattedValue);
+                Assert.Equal("", grid[2, 1].FormattedValue);
 
+                // Reset clears the alarm and leaves the records; a new alarm moves them down.
                 Station.Find<Button>(form, "btnReset").PerformClick();
-                Assert.True(DriveLink.WaitFor(() => Equals(grid[1, 0].FormattedValue, "0") && !st.Drv.DrvHasAlarm));
-                Assert.Equal("", grid[2, 0].FormattedValue);
+                Assert.True(DriveLink.WaitFor(() => !st.Drv.DrvHasAlarm));
+                st.Link.RaiseAlarm(0x210);
+                Assert.True(DriveLink.WaitFor(() => st.Drv.DrvHasAlarm, 4000));
+                Station.Find<Button>(form, "btnReset").PerformClick();
+                Assert.True(DriveLink.WaitFor(() => Equals(grid[1, 0].FormattedValue, "210") && Equals(grid[1, 1].FormattedValue, "910") && !st.Drv.DrvHasAlarm));
+                Assert.Equal("Alarm", grid[2, 0].FormattedValue);
             }
         }
 

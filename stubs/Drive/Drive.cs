@@ -1,7 +1,8 @@
 // Stand-in for the servo drive (a device that is not here). It speaks the drive's side of
 // ../shared/protocol.md on its standard input and output, which socat joins to a pseudo-terminal
 // (drive.sh). A test raises an alarm by writing "alarm <hex code>" to the file named by --control
-// ("imagefail": the encoder's image check fails from then on);
+// (the alarm records 0x0A00-0x0A09 keep the history, newest first; Reset Alarm clears only the
+// alarm), or "imagefail" (the encoder's image check fails from then on);
 // --log FILE records every parameter request as "R index" or "W index value" (hex index).
 // While the scope is enabled it streams the sources of its enabled channels: motor speed and
 // angle follow the jog, motor current is a 50 Hz sine. The encoders' word memories answer the
@@ -249,10 +250,7 @@ namespace Drive
             // The permission password reads back 1 once the right number is written.
             Param[index] = index == 0x0F00 ? (value == 5566 ? 1 : 0) : value;
             if (index == 0x0F42 && value == 1)
-            {
                 Alarm = false;
-                Param[0x0A00] = 0;
-            }
             else if (index == 0x0F68)
             {
                 // The encoder key opens after 520, 550 and 5566 in a row, and then reads 3.
@@ -390,6 +388,9 @@ namespace Drive
                 if (words[0] == "alarm")
                     lock (Param)
                     {
+                        // The alarm records 0x0A00-0x0A09 keep the history, newest first.
+                        for (int i = 0x0A09; i > 0x0A00; i--)
+                            Param[i] = Get(i - 1);
                         Param[0x0A00] = Convert.ToInt32(words[1], 16);
                         Alarm = true;
                     }
