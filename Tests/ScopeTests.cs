@@ -48,13 +48,31 @@ namespace Tests
             return source;
         }
 
+        /// <summary>Closes the next message box, shown on any thread, and returns its text.</summary>
+        static string CloseMessage(int ms)
+        {
+            Form message = null;
+            if (!DriveLink.WaitFor(() => (message = Application.OpenForms.Cast<Form>().ToList().FirstOrDefault(f => Station.MessageText(f) != null)) != null, ms))
+                return null;
+            message.BeginInvoke(new Action(message.Close));
+            return Station.MessageText(message);
+        }
+
         [Fact]
         public void RunFillsTheEnabledChannelsAndStopEndsIt()
         {
             using (var st = new Station())
             {
                 var gui = Station.Gui();
-                var source = Capture(OpenScope(st, gui, 0x0E01, 0x0E00), gui, 2000);
+                var scope = OpenScope(st, gui, 0x0E01, 0x0E00);
+                // Enter on an emptied period box keeps the period.
+                var period = Station.Find<TextBox>(scope, "textBoxPeriod");
+                string shown = period.Text;
+                period.Text = "";
+                typeof(Control).GetMethod("OnKeyPress", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(period, new object[] { new KeyPressEventArgs('\r') });
+                Assert.Equal(shown, period.Text);
+
+                var source = Capture(scope, gui, 2000);
                 int length = source[0].Length;
                 DriveLink.WaitFor(() => false, 300);
                 Assert.InRange(source[0].Length - length, 0, 200);
@@ -92,6 +110,15 @@ namespace Tests
                 int peak = Array.IndexOf(y, y.Max());
                 Assert.InRange(X(spectrum, peak), 49.0, 51.0);
                 Assert.InRange(y[peak], 900, 1000);
+
+                // The shared zoom acts on the window in front only.
+                var fftScale = Station.Find<ScopeScreen>(Field<FormScopeFFT>(scope, "FormFFT"), "Screen1").GraphPane.XAxis.Scale;
+                var scopeScale = Station.Find<ScopeScreen>(scope, "Screen1").GraphPane.XAxis.Scale;
+                double fftMax = fftScale.Max, scopeMax = scopeScale.Max;
+                gui.ScopeBtn_ZoomIn.Name = "TSBtnScope_ZoomIn";
+                gui.ScopeBtn_ZoomIn.PerformClick();
+                Assert.NotEqual(fftMax, fftScale.Max);
+                Assert.Equal(scopeMax, scopeScale.Max);
             }
         }
 
@@ -129,14 +156,50 @@ namespace Tests
                 var sinErr = Field<FormScopeSinErr>(scope, "FormSinErr");
                 Station.Find<Button>(sinErr, "btn_SelfTune_FisrtContol").PerformClick();
 
-                Form message = null;
-                Assert.True(DriveLink.WaitFor(() => (message = Application.OpenForms.Cast<Form>().ToList()
-                    .FirstOrDefault(f => Station.MessageText(f) != null)) != null, 90000), string.Join(";", st.Link.Requests().Where(r => r[0] == 'W')));
-                Assert.Equal("Compensation is successful", Station.MessageText(message));
-                message.BeginInvoke(new Action(message.Close));
+                Assert.Equal("Compensation is successful", CloseMessage(90000));
                 Assert.Contains("0F10 0", st.Writes());
                 var flow = Field<System.Threading.Thread>(sinErr, "m_BigwaveCompensationThread");
                 Assert.True(DriveLink.WaitFor(() => flow == null || !flow.IsAlive));
+
+                // A later start that fails its feedback check writes back none of the run's gains.
+                int sent = st.Writes().Length;
+                string refused = null;
+                Station.OnDialog(box => { refused = Station.MessageText(box); box.Close(); });
+                Station.Find<Button>(sinErr, "btn_SelfTune_SecondContol").PerformClick();
+                Assert.Equal("Please turn off the first feedback", refused);
+                Assert.DoesNotContain(st.Writes().Skip(sent), w => w.StartsWith("0100 "));
+                sinErr.Close();
+            }
+        }
+
+        [Fact]
+        public void FailedCompensationLeavesNothingRunning()
+        {
+            using (var st = new Station())
+            {
+                var gui = Station.Gui();
+                st.Drv.Servo.ReadParam(0x0900);
+                Assert.True(DriveLink.WaitFor(() => Equals(st.Drv.ParamDict[0x0900]["Value"], 13)));
+                var scope = st.Dock(new FormScope(st.Drv, gui));
+                gui.ScopeBtn_SinErr.PerformClick();
+                var sinErr = Field<FormScopeSinErr>(scope, "FormSinErr");
+
+                // Unread gains end the run; a later alarm finds no handler of it.
+                Station.Find<Button>(sinErr, "btn_SelfTune_FisrtContol").PerformClick();
+                Assert.Equal("The drive parameters are not read", CloseMessage(10000));
+                int sent = st.Writes().Length;
+                st.Link.RaiseAlarm(0x210);
+                Assert.True(DriveLink.WaitFor(() => st.Drv.DrvHasAlarm, 4000));
+                DriveLink.WaitFor(() => false, 500);
+                Assert.Empty(st.Writes().Skip(sent));
+
+                // Without the drive's answer the compensation's scope start and stop give up.
+                st.Drv.Servo.Disconnect();
+                foreach (string name in new[] { "StartScope", "StopScope" })
+                {
+                    var call = Field<Delegate>(sinErr, name);
+                    Assert.True(System.Threading.Tasks.Task.Run(() => call.DynamicInvoke()).Wait(5000));
+                }
                 sinErr.Close();
             }
         }

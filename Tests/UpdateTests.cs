@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using ExtCtrl.Component;
 using ICSharpCode.SharpZipLib.Zip;
@@ -124,6 +125,13 @@ namespace Tests
         }
 
         [Fact]
+        public void BurnInTargetKeepsAHighSlotLocation()
+        {
+            var unit = new TARGET_INFO { ModHwLoc = 0xA1, CmpntType = 2, ModType = 1, FwKeyVal = "KEY_CPU02" };
+            Assert.Equal(0xA1020001UL, FuncTool.getBurnInTarget(unit, null, 0));
+        }
+
+        [Fact]
         public void EncoderUpdateUploadsEveryWordAndChecksTheImage()
         {
             using (var link = new DriveLink(port: "/dev/ttyUSB0"))
@@ -167,6 +175,10 @@ namespace Tests
 
                 link.Command("imagefail");
                 Assert.Contains("Image check failed - 0x8000", update());
+
+                // The software ids cover axes 1 to 4 only.
+                main.Drv.Servo.WriteParam(53, 5);
+                Assert.Contains("Axis Number is illegal", update());
                 File.Delete(image);
             }
         }
@@ -187,13 +199,18 @@ namespace Tests
 
                 // The backup is saved as <name>.enc (XML) and <name>.enc.csv.
                 string path = Path.Combine(Path.GetTempPath(), "og-encbak-" + Guid.NewGuid() + ".enc");
+                // Backup or override of encoder 1's parameters.
+                Func<string, Action<Form>> choose = execute => d =>
+                {
+                    Station.Find<RadioButton>(d, execute).Checked = true;
+                    Station.Find<RadioButton>(d, "rdbEncoder1").Checked = true;
+                    Station.Find<ComboBox>(d, "cbxExecute").SelectedIndex = 2;
+                };
                 Action<bool> run = backup =>
                 {
                     Station.OnDialog(d =>
                     {
-                        Station.Find<RadioButton>(d, backup ? "rdbBackup" : "rdbOverride").Checked = true;
-                        Station.Find<RadioButton>(d, "rdbEncoder1").Checked = true;
-                        Station.Find<ComboBox>(d, "cbxExecute").SelectedIndex = 2;
+                        choose(backup ? "rdbBackup" : "rdbOverride")(d);
                         Station.OnDialog(file =>
                         {
                             // An override asks to be confirmed.
@@ -216,6 +233,60 @@ namespace Tests
                 int before = link.Requests().Count(r => r == "W 0F69 2");
                 run(false);
                 Assert.Equal(252, link.Requests().Count(r => r == "W 0F69 2") - before);
+
+                // A backup in the numeric category format has no channel: it is the channel picked.
+                string older = path + ".old";
+                File.WriteAllText(older, Regex.Replace(File.ReadAllText(path), "<EncBackupInfo>.*</EncBackupInfo>", "", RegexOptions.Singleline).Replace("<Name>E", "<Name>11"));
+                string confirm = null;
+                Exception error = null;
+                Station.OnDialog(d =>
+                {
+                    choose("rdbOverride")(d);
+                    Station.OnDialog(file =>
+                    {
+                        Station.OnDialog(box => { confirm = Station.MessageText(box); box.DialogResult = DialogResult.Cancel; });
+                        Station.ChooseFile(file, older);
+                    });
+                    try { Station.Find<Button>(d, "btn_BStart").PerformClick(); }
+                    catch (Exception e) { error = e; }
+                    d.Close();
+                });
+                main.Click("TSBtn_EncBackup");
+                Assert.Null(error);
+                Assert.Equal("Are you sure to override encoder data?", confirm);
+
+                // An encoder that never answers ends in the timeout warning.
+                link.Command("encoderoff");
+                string warning = null;
+                Station.OnDialog(d =>
+                {
+                    choose("rdbBackup")(d);
+                    Station.OnDialog(box => { warning = Station.MessageText(box); box.Close(); });
+                    Station.Find<Button>(d, "btn_BStart").PerformClick();
+                    DriveLink.WaitFor(() => warning != null, 20000);
+                    Station.Find<Button>(d, "btn_BStop").PerformClick();
+                    d.Close();
+                });
+                main.Click("TSBtn_EncBackup");
+                Assert.StartsWith("Timeout", warning);
+
+                // An encoder alarm in the drive's records (hex 130) stops an operation at once.
+                link.RaiseAlarm(0x130);
+                Assert.True(DriveLink.WaitFor(() => Equals(main.Drv.ParamDict[0x0A00]["Value"], 0x130), 4000));
+                int sent = link.Requests().Length;
+                bool stopped = false;
+                Station.OnDialog(d =>
+                {
+                    choose("rdbBackup")(d);
+                    Station.Find<Button>(d, "btn_BStart").PerformClick();
+                    var timer = (Timer)d.GetType().GetField("tmrEncoder", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(d);
+                    stopped = DriveLink.WaitFor(() => !timer.Enabled, 2000);
+                    d.Close();
+                });
+                main.Click("TSBtn_EncBackup");
+                Assert.True(stopped);
+                Assert.DoesNotContain(link.Requests().Skip(sent), r => r.StartsWith("W 0F6A"));
+                File.Delete(older);
                 File.Delete(path + ".csv");
                 File.Delete(path);
             }

@@ -191,7 +191,6 @@ namespace OpenGuide
             {
                 int Value = Convert.ToInt32(DrvRes.ParamDict[i]["Value"]);
                 //check DrvError Hard
-                Value = Convert.ToInt32(Value.ToString("X"));
                 if (!Servo.IsConnected || Value == 0x130 || Value == 0x13A || Value == 0x133 || Value == 0x13D)
                 {
                     EncFlag = ENCMOTION.NONE;
@@ -269,7 +268,6 @@ namespace OpenGuide
                     // State is set to 1 locally. CHECK only accepts the word after the read-back
                     // clears State to 0, which shows that a new reply has arrived.
                     DrvRes.ParamDict[0x0F69]["State"] = 1;
-                    TimeOutCnt = 0;
                     EncStateFlag = ENCSTATE.READ;
                     break;
                 case ENCSTATE.READ:
@@ -286,6 +284,7 @@ namespace OpenGuide
                         Convert.ToInt16(DrvRes.ParamDict[0x0F69]["Value"]) == 0 &&
                         Convert.ToInt16(DrvRes.ParamDict[0x0F6A]["Value"]) == (startAddr + EncBackupCount))
                     {
+                        TimeOutCnt = 0;
                         EncoderData.Append(EncBackupCount + "," + Convert.ToInt32(DrvRes.ParamDict[0x0F6B]["Value"]) + "\r\n");
                         // The cogging values are 32-bit numbers stored as pairs of 16-bit words.
                         if (startAddr == STARTADDRESS_COGGING)
@@ -412,7 +411,6 @@ namespace OpenGuide
                     System.Threading.Thread.Sleep(10);
 
                     DrvRes.ParamDict[0x0F69]["State"] = 1;
-                    TimeOutCnt = 0;
                     EncStateFlag = ENCSTATE.READ;
                     break;
                 case ENCSTATE.READ:
@@ -425,6 +423,7 @@ namespace OpenGuide
                         Convert.ToInt16(DrvRes.ParamDict[0x0F69]["Value"]) == 0 &&
                         Convert.ToInt16(DrvRes.ParamDict[0x0F6A]["Value"]) == (startAddr + EncBackupCount))
                     {
+                        TimeOutCnt = 0;
                         if (EncBackupCount == count)
                         {
                             EncBackupCount = 0;
@@ -601,8 +600,9 @@ namespace OpenGuide
                     EncBackupCount = 0;
                     EncStateFlag = ENCSTATE.CMD;
                     // The channel saved in the file is compared with the channel picked now, so
-                    // writing across channels needs an extra confirmation.
-                    ushort dataEnc = Convert.ToUInt16(ds.Tables["EncBackupInfo"].Rows[0]["EncCH"]);
+                    // writing across channels needs an extra confirmation. Files in the numeric
+                    // category format carry no channel and count as the channel picked now.
+                    ushort dataEnc = ds.Tables["EncBackupInfo"] == null ? nEncTestCH : Convert.ToUInt16(ds.Tables["EncBackupInfo"].Rows[0]["EncCH"]);
                     if (checkOverrideChannel(nEncTestCH, dataEnc) == false)
                     {
                         cbxExecute.Enabled = btn_BStart.Enabled = true;

@@ -647,9 +647,9 @@ namespace OpenGuide
 				return false;
 			}
 
-			// Only axes 1 to 5 are accepted. Anything outside that range would make the SWID index
+			// Only axes 1 to 4 are accepted. Anything outside that range would make the SWID index
 			// formula point past the four defined IDs.
-			if( TargetID < 1 || TargetID > 5 )
+			if( TargetID < 1 || TargetID > 4 )
 			{
 				switch( Settings.Default.Main_Language )
 				{

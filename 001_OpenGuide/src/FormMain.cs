@@ -364,31 +364,25 @@ namespace OpenGuide
             }
             // Parameter text is loaded for the chosen language before any forms are relabelled.
             this.DrvRes.LoadParamLanguage(language);
-            if (!itm.Checked)
+            itm.Checked = true;
+            // The menu behaves like a radio group: every language item except the chosen one
+            // is unchecked.
+            foreach (ToolStripMenuItem item in this.menuStripLanguge.DropDownItems)
             {
-                itm.Checked = true;
+                if (item != itm)
+                {
+                    item.Checked = false;
+                }
             }
-            else
+            // The language is applied to the main form and to every window already created.
+            // Windows created later are not relabelled by this call.
+            LanguageRes.Apply(this, language);
+            foreach (DockContent content in this.FormDict.Values)
             {
-                // The menu behaves like a radio group: every language item except the chosen one
-                // is unchecked.
-                foreach (ToolStripMenuItem item in this.menuStripLanguge.DropDownItems)
-                {
-                    if (item != itm)
-                    {
-                        item.Checked = false;
-                    }
-                }
-                // The language is applied to the main form and to every window already created.
-                // Windows created later are not relabelled by this call.
-                LanguageRes.Apply(this, language);
-                foreach (DockContent content in this.FormDict.Values)
-                {
-                    LanguageRes.Apply(content, language);
-                }
-                // This updates the in-memory setting only; Dispose writes it to disk.
-                Settings.Default.Main_Language = language;
+                LanguageRes.Apply(content, language);
             }
+            // This updates the in-memory setting only; Dispose writes it to disk.
+            Settings.Default.Main_Language = language;
         }
     
         /// <summary>

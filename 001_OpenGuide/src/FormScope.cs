@@ -61,6 +61,8 @@ namespace OpenGuide
         FormScopeFFT FormFFT = null;
         FormScopeBode FormBode = null;
         FormScopeSinErr FormSinErr = null;
+        // The compensation window's start and stop are sent at most this many times.
+        const int ScopeSwitchTries = 10;
         #endregion
 
         // Dispose Variable
@@ -499,10 +501,6 @@ namespace OpenGuide
             this.GUIRes = gui;
 
             GUIRes.ScopeBtn_Switch.Click += new EventHandler(toolStripButtonSwitch_Click);
-            GUIRes.ScopeBtn_ZoomIn.Click += new EventHandler(toolStripButtonZoomView_Click);
-            GUIRes.ScopeBtn_ZoomOut.Click += new EventHandler(toolStripButtonZoomView_Click);
-            GUIRes.ScopeBtn_Previous.Click += new EventHandler(toolStripButtonZoomView_Click);
-            GUIRes.ScopeBtn_Reset.Click += new EventHandler(toolStripButtonZoomView_Click);
             this.GUIRes.ScopeBtn_FFT.Click += new EventHandler(toolStripFFT_Click);
             this.GUIRes.ScopeBtn_Bode.Click += new EventHandler(toolStripBode_Click);
             this.GUIRes.ScopeBtn_SinErr.Click += new EventHandler(toolStripSinErr_Click);
@@ -648,6 +646,10 @@ namespace OpenGuide
             GUIRes.FileBtn_Save.Click += new EventHandler(saveToolStripButton_Click);
             GUIRes.FileBtn_Open.Click += new EventHandler(openToolStripButton_Click);
             GUIRes.FileBtn_Print.Click += new EventHandler(printToolStripButton_Click);
+            GUIRes.ScopeBtn_ZoomIn.Click += new EventHandler(toolStripButtonZoomView_Click);
+            GUIRes.ScopeBtn_ZoomOut.Click += new EventHandler(toolStripButtonZoomView_Click);
+            GUIRes.ScopeBtn_Previous.Click += new EventHandler(toolStripButtonZoomView_Click);
+            GUIRes.ScopeBtn_Reset.Click += new EventHandler(toolStripButtonZoomView_Click);
             // Enable Toolstrip
             GUIRes.FileToolStrip.Enabled = true;
             GUIRes.ScopeToolStrip.Enabled = true;
@@ -658,6 +660,10 @@ namespace OpenGuide
             GUIRes.FileBtn_Save.Click -= new EventHandler(saveToolStripButton_Click);
             GUIRes.FileBtn_Open.Click -= new EventHandler(openToolStripButton_Click);
             GUIRes.FileBtn_Print.Click -= new EventHandler(printToolStripButton_Click);
+            GUIRes.ScopeBtn_ZoomIn.Click -= new EventHandler(toolStripButtonZoomView_Click);
+            GUIRes.ScopeBtn_ZoomOut.Click -= new EventHandler(toolStripButtonZoomView_Click);
+            GUIRes.ScopeBtn_Previous.Click -= new EventHandler(toolStripButtonZoomView_Click);
+            GUIRes.ScopeBtn_Reset.Click -= new EventHandler(toolStripButtonZoomView_Click);
             // Disable Toolstrip
             GUIRes.FileToolStrip.Enabled = false;
             GUIRes.ScopeToolStrip.Enabled = false;
@@ -669,9 +675,10 @@ namespace OpenGuide
             TextBoxFilter.TextBox_UnsignedFloatFilter(sender, e);
             if (e.KeyChar == '\r')
             {
-                // Convert.ToSingle throws on empty or malformed text, and the exception is not
-                // caught here.
-                this.ScopeCtrl.SamplingTime = Convert.ToSingle(this.textBoxPeriod.Text);
+                // Empty or malformed text, such as a lone dot, keeps the current period.
+                float period;
+                if (float.TryParse(this.textBoxPeriod.Text, out period))
+                    this.ScopeCtrl.SamplingTime = period;
                 // The text is rewritten from the controller's value, so it shows the period the
                 // controller accepted, to at most three decimals.
                 this.textBoxPeriod.Text = this.ScopeCtrl.SamplingTime.ToString("0.###");
@@ -750,9 +757,9 @@ namespace OpenGuide
                 // Channel buffers are cleared before starting, so a new run never mixes with old
                 // samples.
                 this.Screen1.ResetChannel();
-                // An empty period box falls back to 0.2; any other text must parse as a double or
-                // this throws.
-                this.ScopeCtrl.SamplingTime = string.IsNullOrEmpty(this.textBoxPeriod.Text) ? 0.2 : Convert.ToDouble(this.textBoxPeriod.Text);
+                // An empty period box, or one that does not parse (a lone dot), falls back to 0.2.
+                double period;
+                this.ScopeCtrl.SamplingTime = double.TryParse(this.textBoxPeriod.Text, out period) ? period : 0.2;
                 this.ScopeCtrl.StartScope();
             }
         }
@@ -802,9 +809,10 @@ namespace OpenGuide
                 // Save in plain text
                 if (index == 1)
                     this.Screen1.SaveAsTextFile(SaveFile.FileName.Substring(0, SaveFile.FileName.Length - 4));
-                // Save to other image format
+                // Save to other image format: JPG and BMP in their own, the rest as PNG
                 else
-                    this.Screen1.GraphPane.GetImage().Save(SaveFile.FileName);
+                    using (System.Drawing.Image image = this.Screen1.GraphPane.GetImage())
+                        image.Save(SaveFile.FileName, index == 4 ? System.Drawing.Imaging.ImageFormat.Jpeg : index == 5 ? System.Drawing.Imaging.ImageFormat.Bmp : System.Drawing.Imaging.ImageFormat.Png);
             }
         }
 
@@ -825,10 +833,10 @@ namespace OpenGuide
                             continue;
                         string chInfo = fileInfo[fileInfo.Length - 2];
                         int chIndex = chInfo.IndexOf("ch");
-                        // Only the single character after "ch" is read; when "ch" ends the
-                        // segment, Substring throws and the catch below shows the message. A digit
-                        // above 3 overflows channelLoaded and is caught the same way.
-                        if (chIndex >= 0 && chIndex + 2 <= chInfo.Length)
+                        // Only the single character after "ch" is read; a segment that ends with
+                        // "ch" is skipped. A digit above 3 overflows channelLoaded and the catch
+                        // below shows the message.
+                        if (chIndex >= 0 && chIndex + 2 < chInfo.Length)
                         {
                             int ch = Convert.ToInt32(chInfo.Substring(chIndex + 2, 1));
                             // Only the first selected file per channel is loaded; later files for
@@ -991,29 +999,32 @@ namespace OpenGuide
         }
 
         /// <summary>
-        /// Calls itself every 100 ms until the switch text shows "Stop"; there is no retry limit,
-        /// and the UI thread blocks during each sleep.
+        /// Sends the start every 100 ms until the switch text shows "Stop", at most
+        /// ScopeSwitchTries times; the calling thread blocks during each sleep.
         /// </summary>
         private void StartScope()
         {
-            this.ScopeCtrl.StartScope();
-            System.Threading.Thread.Sleep(100);
-            if (this.GUIRes.ScopeBtn_Switch.Text != "Stop")
+            for (int i = 0; i < ScopeSwitchTries; i++)
             {
-                StartScope();
+                this.ScopeCtrl.StartScope();
+                System.Threading.Thread.Sleep(100);
+                if (this.GUIRes.ScopeBtn_Switch.Text == "Stop")
+                    break;
             }
         }
 
         /// <summary>
-        /// Calls itself every 100 ms until the switch text shows "Run", with no retry limit.
+        /// Sends the stop every 100 ms until the switch text shows "Run", at most
+        /// ScopeSwitchTries times.
         /// </summary>
         private void StopScope()
         {
-            this.ScopeCtrl.StopScope();
-            System.Threading.Thread.Sleep(100);
-            if (this.GUIRes.ScopeBtn_Switch.Text != "Run")
+            for (int i = 0; i < ScopeSwitchTries; i++)
             {
-                StopScope();
+                this.ScopeCtrl.StopScope();
+                System.Threading.Thread.Sleep(100);
+                if (this.GUIRes.ScopeBtn_Switch.Text == "Run")
+                    break;
             }
         }
         #endregion

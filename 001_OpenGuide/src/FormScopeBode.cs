@@ -24,10 +24,6 @@ namespace OpenGuide
             this.ChTimeBuffer = new ChPop[] { new ChPop(chSource[0]), new ChPop(chSource[1]) };
             this.Screen1.ChannelSource = this.ChFreqSource;
             this.Screen1.GraphPane.XAxis.Type = ZedGraph.AxisType.Log;
-            GUIRes.ScopeBtn_ZoomIn.Click += new EventHandler(this.toolStripButtonZoomView_Click);
-            GUIRes.ScopeBtn_ZoomOut.Click += new EventHandler(this.toolStripButtonZoomView_Click);
-            GUIRes.ScopeBtn_Previous.Click += new EventHandler(this.toolStripButtonZoomView_Click);
-            GUIRes.ScopeBtn_Reset.Click += new EventHandler(this.toolStripButtonZoomView_Click);
         }
 
         /// <summary>
@@ -124,6 +120,10 @@ namespace OpenGuide
 
         private void FormScopeBode_Enter(object sender, EventArgs e)
         {
+            GUIRes.ScopeBtn_ZoomIn.Click += new EventHandler(this.toolStripButtonZoomView_Click);
+            GUIRes.ScopeBtn_ZoomOut.Click += new EventHandler(this.toolStripButtonZoomView_Click);
+            GUIRes.ScopeBtn_Previous.Click += new EventHandler(this.toolStripButtonZoomView_Click);
+            GUIRes.ScopeBtn_Reset.Click += new EventHandler(this.toolStripButtonZoomView_Click);
             GUIRes.ScopeToolStrip.Enabled = true;
             GUIRes.ScopeBtn_Switch.Enabled = false;
             GUIRes.ScopeBtn_Bode.Enabled = false;
@@ -131,6 +131,10 @@ namespace OpenGuide
 
         private void FormScopeBode_Leave(object sender, EventArgs e)
         {
+            GUIRes.ScopeBtn_ZoomIn.Click -= new EventHandler(this.toolStripButtonZoomView_Click);
+            GUIRes.ScopeBtn_ZoomOut.Click -= new EventHandler(this.toolStripButtonZoomView_Click);
+            GUIRes.ScopeBtn_Previous.Click -= new EventHandler(this.toolStripButtonZoomView_Click);
+            GUIRes.ScopeBtn_Reset.Click -= new EventHandler(this.toolStripButtonZoomView_Click);
             GUIRes.ScopeToolStrip.Enabled = false;
             GUIRes.ScopeBtn_Switch.Enabled = true;
             GUIRes.ScopeBtn_Bode.Enabled = true;

@@ -55,10 +55,6 @@ namespace OpenGuide
         private void InitializeGUIResource(GUIResource gui)
         {
             this.GUIRes = gui;
-            GUIRes.ScopeBtn_ZoomIn.Click += new EventHandler(this.toolStripButtonZoomView_Click);
-            GUIRes.ScopeBtn_ZoomOut.Click += new EventHandler(this.toolStripButtonZoomView_Click);
-            GUIRes.ScopeBtn_Previous.Click += new EventHandler(this.toolStripButtonZoomView_Click);
-            GUIRes.ScopeBtn_Reset.Click += new EventHandler(this.toolStripButtonZoomView_Click);
         }
 
         private void InitializeScopeComponent()
@@ -119,12 +115,13 @@ namespace OpenGuide
                     if (i > 0 && (iPoint.X - fPoint.X) > LargePeriod)
                     {
                         // Counts how many periods the gap spans and inserts izero-1 linear points.
-                        // Each inserted point takes an FFT slot through i++, so the total stays at
-                        // fftLength. Example: SamplingTime 1, gap 3, Y from 0 to 6 gives izero 3
-                        // and step 2, inserting 2 and 4 before the 6.
+                        // Each inserted point takes an FFT slot through i++, and the last slot is
+                        // kept for the sample, so the total stays at fftLength. Example:
+                        // SamplingTime 1, gap 3, Y from 0 to 6 gives izero 3 and step 2, inserting
+                        // 2 and 4 before the 6.
                         int izero = Convert.ToInt32((iPoint.X - fPoint.X) / SamplingTime);
                         double step = (iPoint.Y - fPoint.Y) / izero;
-                        while (--izero > 0)
+                        while (--izero > 0 && i < fftLength - 1)
                         {
                             this.ChFreqSource[c].Add(fftSpaceFreq * i++, fPoint.Y += step);
                         }
@@ -142,9 +139,9 @@ namespace OpenGuide
                 // Only the lower half of the spectrum is kept, since the upper half mirrors it for
                 // real input.
                 this.ChFreqSource[c].Remove(fftLength / 2 - 1);
-                // Divides by N/2 so a sine's peak reads near its amplitude. fftLength/2 is integer
-                // division, which is exact for powers of two of 2 or more.
-                for (int i = 0; i < this.ChFreqSource[c].Length; i++) this.ChFreqSource[c].YData[i] /= fftLength / 2;
+                // Divides by N/2 so a sine's peak reads near its amplitude; a single sample keeps a
+                // finite value.
+                for (int i = 0; i < this.ChFreqSource[c].Length; i++) this.ChFreqSource[c].YData[i] /= fftLength / 2.0;
             }
             // The frequency span differs from the time range, so the X axis is rescaled from the
             // new data.
@@ -207,6 +204,10 @@ namespace OpenGuide
             // Handlers on the shared toolbar are added on Enter and removed on Leave. The pairing
             // keeps one subscription at a time and stops clicks reaching this form while another
             // window is active.
+            GUIRes.ScopeBtn_ZoomIn.Click += new EventHandler(this.toolStripButtonZoomView_Click);
+            GUIRes.ScopeBtn_ZoomOut.Click += new EventHandler(this.toolStripButtonZoomView_Click);
+            GUIRes.ScopeBtn_Previous.Click += new EventHandler(this.toolStripButtonZoomView_Click);
+            GUIRes.ScopeBtn_Reset.Click += new EventHandler(this.toolStripButtonZoomView_Click);
             GUIRes.FileBtn_Save.Click += new EventHandler(this.saveToolStripButton_Click);
             GUIRes.FileBtn_Print.Click += new EventHandler(this.printToolStripButton_Click);
             GUIRes.FileToolStrip.Enabled = true;
@@ -218,6 +219,10 @@ namespace OpenGuide
 
         private void FormScopeFFT_Leave(object sender, EventArgs e)
         {
+            GUIRes.ScopeBtn_ZoomIn.Click -= new EventHandler(this.toolStripButtonZoomView_Click);
+            GUIRes.ScopeBtn_ZoomOut.Click -= new EventHandler(this.toolStripButtonZoomView_Click);
+            GUIRes.ScopeBtn_Previous.Click -= new EventHandler(this.toolStripButtonZoomView_Click);
+            GUIRes.ScopeBtn_Reset.Click -= new EventHandler(this.toolStripButtonZoomView_Click);
             GUIRes.FileBtn_Save.Click -= new EventHandler(this.saveToolStripButton_Click);
             GUIRes.FileBtn_Print.Click -= new EventHandler(this.printToolStripButton_Click);
             GUIRes.FileToolStrip.Enabled = false;

@@ -237,7 +237,8 @@ namespace OpenGuide
                 AlarmShow("第一回授非新代編碼器");
                 return;
             }
-            // The alarm handler is attached for the run and removed in Finish or on close.
+            // The alarm handler is attached for the run and removed by AlarmShow, which every
+            // exit path calls, or on close.
             m_Driver.AlarmDetected += AlarmDetectedEvent;
 
             m_SinErrCompastionCase = CompasationCase.FirstControlFirstTune;
@@ -921,7 +922,7 @@ namespace OpenGuide
 
 			m_EncSinErrTuning.Phase = 0;
 			m_EncSinErrTuning.Amp = 0;
-			double PitchErrOffset=Convert.ToInt32(m_szPitchErrOffset) /10000*360;
+			double PitchErrOffset=Convert.ToInt32(m_szPitchErrOffset) /10000.0*360;
 			var SpeedCmd = m_nRotorSpeed / 60.0;
 			// CommandMs is the number of samples in 50 revolutions at the commanded speed. For
 			// example, 1000 rpm gives 16.667 rev/s. At a 1 ms sampling time that is 60 samples per
@@ -1429,17 +1430,21 @@ namespace OpenGuide
 
         /// <summary>
         /// Alarms can arrive more than once. Only the first one switches compensation off and shows
-        /// the message, because m_isAlarmFlag is cleared only in ParaSetting.
+        /// the message, because m_isAlarmFlag is cleared only in ParaSetting. A timer step holds
+        /// the ParamDict lock while it runs, so the run is stopped after that step has ended.
         /// </summary>
         private void AlarmDetectedEvent(SerialDriverLib.SerialDriver sender, bool hasAlarm)
         {
-            if (m_BigwaveCompensationThread != null && m_BigwaveCompensationThread.IsAlive == true)
+            lock (m_DrvRes.ParamDict)
             {
-                m_BigwaveCompensationThread.Abort();
-            }
-            else if (m_ReadWriteTimer.Enabled == true)
-            {
-                m_ReadWriteTimer.Enabled = false;
+                if (m_BigwaveCompensationThread != null && m_BigwaveCompensationThread.IsAlive == true)
+                {
+                    m_BigwaveCompensationThread.Abort();
+                }
+                else if (m_ReadWriteTimer.Enabled == true)
+                {
+                    m_ReadWriteTimer.Enabled = false;
+                }
             }
 
             if (!m_isAlarmFlag)
@@ -1505,12 +1510,14 @@ namespace OpenGuide
 
 
         /// <summary>
-        /// Every exit path, including success, goes through here. If gains were saved, it restores
-        /// them, stops the jog and writes 0 to 0x0F68 and 0x0F00 before showing the message. The
-        /// string passed in must match a case label exactly, or no message is shown.
+        /// Every exit path, including success, goes through here. If gains were saved in this run,
+        /// it restores them once, stops the jog, writes 0 to 0x0F68 and 0x0F00 and detaches the
+        /// alarm handler before showing the message. The string passed in must match a case label
+        /// exactly, or no message is shown.
         /// </summary>
         private void AlarmShow(string szAlarm)
         {
+            m_Driver.AlarmDetected -= AlarmDetectedEvent;
             if (m_nPos_KP != 0)
             {
                 m_Driver.WriteParam(0x0102, m_nPos_KP);
@@ -1523,6 +1530,7 @@ namespace OpenGuide
                 System.Threading.Thread.Sleep(10);
                 m_Driver.WriteParam(0x0401, m_nTorqueIntTimeConst);
                 System.Threading.Thread.Sleep(10);
+                m_nPos_KP = 0;
             }
             m_Driver.WriteParam(0x0F10, 0);
             System.Threading.Thread.Sleep(10);

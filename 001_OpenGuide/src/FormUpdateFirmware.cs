@@ -1179,12 +1179,11 @@ namespace OpenGuide
             }
 
             if (progressBar1.Value == DevInfoSize && DevInfo[0] != 0x00) {
-                if (!FuncTool.transDevInfo(DevInfo, ref DeviceInfo)) {
+                if (!(result = FuncTool.transDevInfo(DevInfo, ref DeviceInfo))) {
                     InfoTextBox.SelectionColor = Color.DarkRed;
                     InfoTextBox.AppendText(FuncTool.ErrorMessage + Environment.NewLine);
                 }
                 progressBar1.Value = 0;
-                result = true;
             } else {
                 InfoTextBox.SelectionColor = Color.DarkRed;
                 switch (Properties.Settings.Default.Main_Language) {

@@ -140,7 +140,7 @@ namespace OpenGuide
             UInt64 BurnInTarget = 0;
             if (unit.FwKeyVal != null)
             {
-                BurnInTarget = (UInt64)(unit.ModHwLoc << 24 | unit.CmpntType << 16 | unit.ModType);
+                BurnInTarget = (UInt64)(uint)(unit.ModHwLoc << 24 | unit.CmpntType << 16 | unit.ModType);
             }
             else if (selectTarg == "SL0_CPU" && CPUNo == 1)
             {

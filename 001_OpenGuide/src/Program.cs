@@ -16,8 +16,8 @@ namespace OpenGuide
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            // FormMain_Load only ticks the saved language, so its UI culture is set before the
-            // window is built.
+            // The window is built in the saved language's UI culture; FormMain_Load then applies
+            // that language.
             if (!string.IsNullOrEmpty(Settings.Default.Main_Language))
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo(Settings.Default.Main_Language);
             Application.Run(new FormMain());

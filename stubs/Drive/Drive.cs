@@ -2,7 +2,8 @@
 // ../shared/protocol.md on its standard input and output, which socat joins to a pseudo-terminal
 // (drive.sh). A test raises an alarm by writing "alarm <hex code>" to the file named by --control
 // (the alarm records 0x0A00-0x0A09 keep the history, newest first; Reset Alarm clears only the
-// alarm), or "imagefail" (the encoder's image check fails from then on);
+// alarm), "imagefail" (the encoder's image check fails from then on) or "encoderoff" (the encoders
+// no longer carry out register commands: 0x0F69 keeps the command);
 // --log FILE records every parameter request as "R index" or "W index value" (hex index).
 // While the scope is enabled it streams the sources of its enabled channels: motor speed and
 // angle follow the jog, motor current is a 50 Hz sine. The encoders' word memories answer the
@@ -36,7 +37,7 @@ namespace Drive
         static readonly List<int> KeyWrites = new List<int>();
         static bool Alarm;
         static byte Station = 1;
-        static bool ImageFails;
+        static bool ImageFails, EncoderOff;
         static StreamWriter Log;
 
         // The code that runs: the application (parameter protocol), the boot ROM or the flash loader.
@@ -267,7 +268,7 @@ namespace Drive
                 else if (value == 31)
                     Param[index] = 0;
             }
-            else if (index == 0x0F69)
+            else if (index == 0x0F69 && !EncoderOff)
             {
                 // Encoder commands run at once: 1/11 read a word into 0x0F6B, 2/12 write it; the
                 // save commands have nothing to do.
@@ -385,6 +386,8 @@ namespace Drive
                 File.Delete(path);
                 if (words[0] == "imagefail")
                     ImageFails = true;
+                if (words[0] == "encoderoff")
+                    EncoderOff = true;
                 if (words[0] == "alarm")
                     lock (Param)
                     {
