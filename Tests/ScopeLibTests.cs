@@ -1,9 +1,14 @@
 using System;
 using System.Data;
+using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using ScopeLib;
+using ZedGraph;
 using Xunit;
 
 namespace Tests
@@ -44,15 +49,50 @@ namespace Tests
             source[0].LostNum = 3;
             var screen = new ScopeScreen { ChannelSource = source };
             string path = Path.Combine(Path.GetTempPath(), "og-scope-" + Guid.NewGuid());
-            screen.SaveAsTextFile(path);
-            Assert.False(File.Exists(path + ".ch1.csv"));
+            // Also where the decimal separator is a comma.
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                screen.SaveAsTextFile(path);
+                Assert.False(File.Exists(path + ".ch1.csv"));
 
-            var loaded = new[] { new ChQuene(), new ChQuene() };
-            var screen2 = new ScopeScreen { ChannelSource = loaded };
-            Assert.True(screen2.ReadTextFileToBuffer(path + ".ch0.csv", 0));
-            Assert.Equal(source[0].YData.Take(50), loaded[0].YData.Take(loaded[0].Length));
-            Assert.Equal(new object[] { "Speed", 0x0D27, 3, 0.25 }, new object[] { loaded[0].ChName, loaded[0].ChIndex, loaded[0].LostNum, loaded[0].SamplingTime });
+                var loaded = new[] { new ChQuene(), new ChQuene() };
+                var screen2 = new ScopeScreen { ChannelSource = loaded };
+                Assert.True(screen2.ReadTextFileToBuffer(path + ".ch0.csv", 0));
+                Assert.Equal(source[0].YData.Take(50), loaded[0].YData.Take(loaded[0].Length));
+                Assert.Equal(new object[] { "Speed", 0x0D27, 3, 0.25 }, new object[] { loaded[0].ChName, loaded[0].ChIndex, loaded[0].LostNum, loaded[0].SamplingTime });
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
             File.Delete(path + ".ch0.csv");
+        }
+
+        [Fact]
+        public void MoreChannelsGetAxesOfTheirOwn()
+        {
+            var screen = new ScopeScreen { ChannelSource = Enumerable.Range(0, 4).Select(i => Ramp(20, 1)).ToArray() };
+            screen.ChannelSource = Enumerable.Range(0, 6).Select(i => Ramp(20, 1)).ToArray();
+            Assert.Equal(new[] { 0, 2, 4 }.Select(i => screen.ChYAxes[i]), screen.GraphPane.YAxisList);
+            Assert.Equal(new[] { 1, 3, 5 }.Select(i => screen.ChYAxes[i]), screen.GraphPane.Y2AxisList);
+        }
+
+        [Fact]
+        public void CursorSkipsAChannelWithoutAnInterval()
+        {
+            var flat = new ChQuene();
+            for (int i = 0; i < 20; i++)
+                flat.Add(i < 9 ? 0 : i, i);
+            var screen = new ScopeScreen { ChannelSource = new[] { flat, Ramp(20, 1) }, DrawScreenEvent = (s, e) => { } };
+            screen.DrawScreen_AllPoints();
+            screen.GraphPane.XAxis.Scale.Max = 20;
+            screen.AxisChange();
+            var at = screen.GraphPane.GeneralTransform(new PointF(5, 50), CoordType.AxisXYScale);
+            typeof(Control).GetMethod("OnMouseMove", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(screen, new object[] { new MouseEventArgs(MouseButtons.None, 0, (int)at.X, (int)at.Y, 0) });
+            Assert.Equal(50, screen.ChCursorY[1], 0);
         }
 
         [Fact]

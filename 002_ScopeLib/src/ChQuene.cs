@@ -86,7 +86,7 @@ namespace ScopeLib
             {
                 string[] xy = lines[i].Split(',');
                 if (xy.Length == 2)
-                    Add(Convert.ToDouble(xy[0], CultureInfo.CurrentCulture), Convert.ToDouble(xy[1], CultureInfo.CurrentCulture));
+                    Add(Convert.ToDouble(xy[0], CultureInfo.InvariantCulture), Convert.ToDouble(xy[1], CultureInfo.InvariantCulture));
             }
             if (length > 1)
                 SamplingTime = x[1] - x[0];

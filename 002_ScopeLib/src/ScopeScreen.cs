@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 using ZedGraph;
@@ -94,7 +95,7 @@ namespace ScopeLib
                     }
                 }
                 // This event is raised without a null check, so a handler must be attached before
-                // the mode is changed; DrawScreenEvent likewise.
+                // the mode is changed.
                 IndividualCoordinateChangedEvent(this, new EventArgs());
                 AxisChange();
                 Refresh();
@@ -158,10 +159,11 @@ namespace ScopeLib
                 return;
             chNum = chSrc.Length;
             GraphPane.CurveList.Clear();
-            i = 2;
-            // Axes are added alternately as YAxis and Y2Axis starting at index 2, because the
-            // pane's default Y and Y2 axes already fill ChYAxes[0] and [1]; this keeps ChYAxes[i]
-            // matching the i%2 and i/2 mapping used in individual-coordinate mode.
+            i = ChYAxes.Count;
+            // Axes are added alternately as YAxis and Y2Axis after those already held (from index
+            // 2 the first time, because the pane's default Y and Y2 axes already fill ChYAxes[0]
+            // and [1]); this keeps ChYAxes[i] matching the i%2 and i/2 mapping used in
+            // individual-coordinate mode.
             while(ChYAxes.Count<chNum)
             {
                 if (i%2 == 0)
@@ -272,7 +274,8 @@ namespace ScopeLib
             }
             AxisChange();
             Refresh();
-            DrawScreenEvent(this, new EventArgs());
+            if (DrawScreenEvent != null)
+                DrawScreenEvent(this, new EventArgs());
         }
         public void DrawScreen_AllPoints()
         {
@@ -284,7 +287,8 @@ namespace ScopeLib
             }
             AxisChange();
             Refresh();
-            DrawScreenEvent(this, new EventArgs());
+            if (DrawScreenEvent != null)
+                DrawScreenEvent(this, new EventArgs());
         }
         public void DrawScreen_BodeMgn()
         {
@@ -399,6 +403,8 @@ namespace ScopeLib
         }
         public void SaveAsTextFile(string path)
         {
+            if (ChBuffer == null)
+                return;
             for (int i = 0; i < ChBuffer.Length;i++ )
             {
                 if (ChBuffer[i].Count!=0)
@@ -415,7 +421,8 @@ namespace ScopeLib
                     while (ChBuffer[i].RemainPopCount > 0)
                     {
                         PointD p = ChBuffer[i].PopXY;
-                        sw.Write(p.X + "," + p.Y + "\r\n");
+                        // The invariant culture keeps the decimal point, so the comma only separates.
+                        sw.Write(p.X.ToString(CultureInfo.InvariantCulture) + "," + p.Y.ToString(CultureInfo.InvariantCulture) + "\r\n");
                     }
                     sw.Close();
                     fs.Close();
@@ -470,6 +477,9 @@ namespace ScopeLib
                     // The sample interval is estimated from the first nine points and used to
                     // guess the index under the cursor directly instead of searching.
                     double iTick = (ChSeries[i][8].X - ChSeries[i][0].X) / 8.0;
+                    // Nine points at one time give no interval, and the channel is skipped.
+                    if (iTick == 0)
+                        continue;
                     int iX = Convert.ToInt32((x - ChSeries[i][0].X) / iTick);
                     if (iX >= 0 && iX < ChSeries[i].Count)
                     {
@@ -478,7 +488,7 @@ namespace ScopeLib
                         if (ChSeries[i][iX].X - x > iTick)
                             iX -= Convert.ToInt32((ChSeries[i][iX].X - x) / iTick);
                         if (iX < 0)
-                            return;
+                            continue;
                         ChCursorY[i] = ChSeries[i][iX].Y;
                     }
                 }
