@@ -81,7 +81,9 @@ namespace Tests
                 Assert.Equal(ConnectEeventType.Fail, failed.EventType);
                 Assert.Equal("Failed to Connect Device", failed.ErrorMessage);
                 Assert.False(servo.IsConnected);
+                // Disconnecting afterwards reports a close, not the failure again.
                 servo.Disconnect();
+                Assert.Equal(ConnectEeventType.Close, failed.EventType);
             }
         }
 
@@ -173,7 +175,33 @@ namespace Tests
                 Assert.False(loader.FUL_SendCommand(0x0021, 0x11001100, 2000, out answer));
                 drive.Wait();
                 Assert.Equal("Code size error", loader.ErrorMessage);
+
+                // The next command's good answer counts, and its busy bit is read from the header.
+                drive = Task.Run(() =>
+                {
+                    var command = new byte[13];
+                    for (int n = 0; n < 13; n += peer.Read(command, n, 13 - n)) { }
+                    peer.Write(Frame(0x55, 0x81, command[2], command[3], 0, 0, 0, 0, 1, 0, 0, 0), 0, 13);
+                });
+                Assert.True(loader.FUL_SendCommand(0x0100, 0, 2000, out answer));
+                drive.Wait();
+                Assert.Equal(1UL, answer);
+                Assert.True(loader.FUL_DSPbusy);
+
+                // The boot ROM's echo of a block sent from an offset matches it.
+                var echo = Task.Run(() =>
+                {
+                    var block = new byte[2];
+                    for (int n = 0; n < 2; n += peer.Read(block, n, 2 - n)) { }
+                    peer.Write(block, 0, 2);
+                });
+                Assert.True(loader.SBR_Write_Block(new byte[] { 1, 2, 3, 4 }, 2, 2, 2000));
+                echo.Wait();
                 loader.Close();
+
+                // A reboot into the boot ROM fails when its port cannot be opened.
+                loader.PortName = link.Port + "-missing";
+                Assert.False(loader.RebootControlBoard(FUL_BOOTMODE.BOOTMODE_UART, 3));
             }
         }
     }

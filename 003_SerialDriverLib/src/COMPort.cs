@@ -115,7 +115,8 @@ namespace SerialDriverLib
 
         public override void Disconnect()
         {
-            if (EventType == ConnectEeventType.Close)
+            // Unless an error brought the link down, the disconnection is reported as Close.
+            if (EventType != ConnectEeventType.Error)
                 EventType = ConnectEeventType.Close;
 
             // base.Disconnect, and so the DevConnected event, only runs when a port exists, so a
@@ -252,6 +253,7 @@ namespace SerialDriverLib
             Disconnect();
             if (SerialPort1 != null)
                 SerialPort1.Dispose();
+            base.Dispose();
         }
     }
 }

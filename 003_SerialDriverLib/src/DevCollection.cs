@@ -138,6 +138,7 @@ namespace SerialDriverLib
                     // The old device's handlers are cleared so its packets stop reaching this
                     // collection's subscribers.
                     CurrDev.DevConnected = null;
+                    CurrDev.AlarmDetected = null;
                     CurrDev.RecvParameters = null;
                     CurrDev.RecvChannelData = null;
                 }

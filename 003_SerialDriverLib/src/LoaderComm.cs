@@ -247,6 +247,8 @@ namespace SerialDriverLib
                         if (!this.SendPacket())
                             return false;
                     }
+                    else
+                        return false;
                 }
             }
             return true;
@@ -292,9 +294,10 @@ namespace SerialDriverLib
             }
             catch (System.Exception e)
             {
-                this.ErrorMessage = e.Message;
                 // TxBuffer is not cleared on this path; Open clears it before the next session.
+                // Close empties ErrorMessage, so the write's error is kept after it.
                 this.Close();
+                this.ErrorMessage = e.Message;
                 return false;
             }
             return true;
@@ -313,6 +316,7 @@ namespace SerialDriverLib
         public bool FUL_SendCommand(ushort cmd, ulong argu, int timeout, out ulong resp)
         {
             resp = 0;
+            this.ErrorMessage = string.Empty;
             // Block mode keeps DataReceived from parsing, so the bytes stay in RxBuffer for the
             // polling loop below.
             this.RecvMode = PacketMode.Block;
@@ -358,15 +362,14 @@ namespace SerialDriverLib
             }
 
 
-            // ErrorMessage must be empty on entry for this test to mean this call failed; a
-            // message left over from an earlier call also makes it return false.
+            // ErrorMessage was emptied on entry, so a message here comes from this call.
             if (this.ErrorMessage != string.Empty)
             {
                 this.RxBuffer.Clear();
                 return false;
             }
 
-            FUL_DSPbusy = (RxBuffer[1] == FUL_Head_Mask.Busy);
+            FUL_DSPbusy = (RxBuffer[1] & FUL_Head_Mask.Busy) != 0;
             // Response argument is little-endian in bytes 8 to 11; the error id is little-endian
             // in bytes 4 and 5.
             resp = (uint)((RxBuffer[11] << 24) | (RxBuffer[10] << 16) | (RxBuffer[9] << 8) | RxBuffer[8]);
@@ -461,7 +464,7 @@ namespace SerialDriverLib
 
                 if (!this.FUL_HasError((ushort)((RxBuffer[5] << 8) | RxBuffer[4])))
                 {
-                    this.FUL_DSPbusy = (RxBuffer[1] == FUL_Head_Mask.Busy);
+                    this.FUL_DSPbusy = (RxBuffer[1] & FUL_Head_Mask.Busy) != 0;
                     int RecvPacketCount = RxBuffer[3] << 8 | RxBuffer[2];
                     // An acknowledgement at or below the highest one seen can only clear an entry
                     // from the loss table.
@@ -569,7 +572,7 @@ namespace SerialDriverLib
 
             bool equal = true;
             while (equal && (size-- > 0))
-                if (RxBuffer[size] != data[size]) equal = false;
+                if (RxBuffer[size] != data[start + size]) equal = false;
 
             this.RxBuffer.Clear();
             return equal;

@@ -377,6 +377,7 @@ namespace SerialDriverLib
 
         public virtual void Dispose()
         {
+            timer1.Dispose();
         }
 
         /// <summary>
