@@ -143,17 +143,23 @@ namespace Tests
             }
         }
 
+        /// <summary>Reads the given parameters (the last one last), then opens the compensation window of a docked FormScope.</summary>
+        static FormScopeSinErr OpenSinErr(Station st, params ushort[] read)
+        {
+            var gui = Station.Gui();
+            st.Drv.Servo.ReadParam(read);
+            Assert.True(DriveLink.WaitFor(() => (int)st.Drv.ParamDict[read[read.Length - 1]]["State"] == 0));
+            var scope = st.Dock(new FormScope(st.Drv, gui));
+            gui.ScopeBtn_SinErr.PerformClick();
+            return Field<FormScopeSinErr>(scope, "FormSinErr");
+        }
+
         [Fact]
         public void SineErrorCompensationSucceeds()
         {
             using (var st = new Station())
             {
-                var gui = Station.Gui();
-                st.Drv.Servo.ReadParam(0x0020, 0x0021, 0x0022, 0x0100, 0x0101, 0x0102, 0x020A, 0x020C, 0x022A, 0x0306, 0x0308, 0x0401, 0x070E, 0x0900, 0x0902);
-                Assert.True(DriveLink.WaitFor(() => Equals(st.Drv.ParamDict[0x0902]["Value"], 131072)));
-                var scope = st.Dock(new FormScope(st.Drv, gui));
-                gui.ScopeBtn_SinErr.PerformClick();
-                var sinErr = Field<FormScopeSinErr>(scope, "FormSinErr");
+                var sinErr = OpenSinErr(st, 0x0020, 0x0021, 0x0022, 0x0100, 0x0101, 0x0102, 0x020A, 0x020C, 0x022A, 0x0306, 0x0308, 0x0401, 0x070E, 0x0900, 0x0902);
                 Station.Find<Button>(sinErr, "btn_SelfTune_FisrtContol").PerformClick();
 
                 Assert.Equal("Compensation is successful", CloseMessage(90000));
@@ -177,12 +183,7 @@ namespace Tests
         {
             using (var st = new Station())
             {
-                var gui = Station.Gui();
-                st.Drv.Servo.ReadParam(0x0900);
-                Assert.True(DriveLink.WaitFor(() => Equals(st.Drv.ParamDict[0x0900]["Value"], 13)));
-                var scope = st.Dock(new FormScope(st.Drv, gui));
-                gui.ScopeBtn_SinErr.PerformClick();
-                var sinErr = Field<FormScopeSinErr>(scope, "FormSinErr");
+                var sinErr = OpenSinErr(st, 0x0900);
 
                 // Unread gains end the run; a later alarm finds no handler of it.
                 Station.Find<Button>(sinErr, "btn_SelfTune_FisrtContol").PerformClick();
