@@ -10,7 +10,7 @@ build:
 # The runner sits beside the tests, so Application.StartupPath is the folder with the program's data.
 test: build
 	cp $(XUNIT)/xunit.* $(TESTBIN)/
-	cp -r 001_OpenGuide/bin/Debug/Tool $(TESTBIN)/
+	cp -r OpenGuide/bin/Debug/Tool $(TESTBIN)/
 	xvfb-run -a env $(MONO_ENV) sh Tests/run-tests.sh mono $(TESTBIN)/xunit.console.exe $(TESTBIN)/Tests.dll -noappdomain
 
 # The drive stand-in on /dev/ttyUSB0 (socat + stubs/Drive), then the program through its launcher.
@@ -19,7 +19,7 @@ test: build
 run: build
 	stubs/drive.sh /dev/ttyUSB0 & trap 'kill $$!' EXIT; sleep 1; \
 	last=/dev/$$(ls -U /dev | grep -E '^tty(S|USB|ACM)' | tail -n 1); \
-	cd 001_OpenGuide/bin/Debug && unshare -m sh -c \
+	cd OpenGuide/bin/Debug && unshare -m sh -c \
 	"[ $$last = /dev/ttyUSB0 ] || mount --bind /dev/ttyUSB0 $$last; exec env $(MONO_ENV) mono OpenGuideLauncher.exe"
 
 .PHONY: build test run
