@@ -54,7 +54,7 @@ namespace OpenGuide
         {
             if (this.DrvRes.DrvIsConnected && this.DrvRes.DrvHasAlarm)
             {
-                this.DrvRes.Servo.WriteParam(new UARTData32[] { new UARTData32(0x0f10, 0), new UARTData32(0x0f42, 1) });
+                this.DrvRes.Servo.WriteParam(new UARTData32[] { new UARTData32(ParamIdx.AuxMode, 0), new UARTData32(ParamIdx.ALReset, 1) });
             }
             ReadAlarms();
         }

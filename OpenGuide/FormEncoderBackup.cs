@@ -92,18 +92,18 @@ namespace OpenGuide
             // Three values are written to 0x0F68 in a fixed order, with a 10 ms pause after each
             // write. The drive receives them before any encoder command is sent. Closing the form
             // writes 0 to the same register.
-            DrvRes.Servo.WriteParam(0x0F68, 520);
+            DrvRes.Servo.WriteParam(ParamIdx.EncKey, 520);
             System.Threading.Thread.Sleep(10);
-            DrvRes.Servo.WriteParam(0x0F68, 550);
+            DrvRes.Servo.WriteParam(ParamIdx.EncKey, 550);
             System.Threading.Thread.Sleep(10);
-            DrvRes.Servo.WriteParam(0x0F68, 5566);
+            DrvRes.Servo.WriteParam(ParamIdx.EncKey, 5566);
             System.Threading.Thread.Sleep(10);
         }
 
         private void FormEncoderBackup_FormClosed(object sender, FormClosedEventArgs e)
         {
             // Writes 0 to the register that the load sequence set, whenever the form closes.
-            DrvRes.Servo.WriteParam(0x0F68, 0);
+            DrvRes.Servo.WriteParam(ParamIdx.EncKey, 0);
         }
 
         private void InitializeDataset(DataSet ParaSet)
@@ -187,7 +187,7 @@ namespace OpenGuide
         {
             // Checks the 10 alarm slots that start at 0x0A00. A lost connection or one of the
             // listed alarm codes cancels the running operation.
-            for (ushort i = 0x0A00; i < (0x0A00 + CurrALCnt); i++)
+            for (ushort i = ParamIdx.CurrAL; i < (ParamIdx.CurrAL + CurrALCnt); i++)
             {
                 int Value = Convert.ToInt32(DrvRes.ParamDict[i]["Value"]);
                 //check DrvError Hard
@@ -261,31 +261,31 @@ namespace OpenGuide
                     cmd = (ushort)((ch == 0) ? ENC1READCMD : ENC2READCMD);
                     // The address must be written before the command. The command register 0x0F69
                     // starts the transfer of the word at that address.
-                    Servo.WriteParam(0x0F6A, (startAddr + EncBackupCount));
+                    Servo.WriteParam(ParamIdx.EncAddress, (startAddr + EncBackupCount));
                     System.Threading.Thread.Sleep(10);
-                    Servo.WriteParam(0x0F69, cmd);
+                    Servo.WriteParam(ParamIdx.EncCmd, cmd);
                     System.Threading.Thread.Sleep(10);
                     // State is set to 1 locally. CHECK only accepts the word after the read-back
                     // clears State to 0, which shows that a new reply has arrived.
-                    DrvRes.ParamDict[0x0F69]["State"] = 1;
+                    DrvRes.ParamDict[ParamIdx.EncCmd]["State"] = 1;
                     EncStateFlag = ENCSTATE.READ;
                     break;
                 case ENCSTATE.READ:
-                    Servo.ReadParam(0x0F6A);
-                    Servo.ReadParam(0x0F6B);
-                    Servo.ReadParam(0x0F69);
+                    Servo.ReadParam(ParamIdx.EncAddress);
+                    Servo.ReadParam(ParamIdx.EncValue);
+                    Servo.ReadParam(ParamIdx.EncCmd);
                     EncStateFlag = ENCSTATE.CHECK;
                     break;
                 case ENCSTATE.CHECK:
                     // A word counts as read only when three things hold: the reply has arrived,
                     // the command register is back to 0, and the drive echoes the address that was
                     // asked for. In any other case the same address is asked for again.
-                    if (Convert.ToInt16(DrvRes.ParamDict[0x0F69]["State"]) == 0 &&
-                        Convert.ToInt16(DrvRes.ParamDict[0x0F69]["Value"]) == 0 &&
-                        Convert.ToInt16(DrvRes.ParamDict[0x0F6A]["Value"]) == (startAddr + EncBackupCount))
+                    if (Convert.ToInt16(DrvRes.ParamDict[ParamIdx.EncCmd]["State"]) == 0 &&
+                        Convert.ToInt16(DrvRes.ParamDict[ParamIdx.EncCmd]["Value"]) == 0 &&
+                        Convert.ToInt16(DrvRes.ParamDict[ParamIdx.EncAddress]["Value"]) == (startAddr + EncBackupCount))
                     {
                         TimeOutCnt = 0;
-                        EncoderData.Append(EncBackupCount + "," + Convert.ToInt32(DrvRes.ParamDict[0x0F6B]["Value"]) + "\r\n");
+                        EncoderData.Append(EncBackupCount + "," + Convert.ToInt32(DrvRes.ParamDict[ParamIdx.EncValue]["Value"]) + "\r\n");
                         // The cogging values are 32-bit numbers stored as pairs of 16-bit words.
                         if (startAddr == STARTADDRESS_COGGING)
                         {
@@ -294,14 +294,14 @@ namespace OpenGuide
                                 // An odd index takes the previous word as the high half and this
                                 // word as the signed low half. For example, previous 1 and current
                                 // -2 give 65536 - 2 = 65534.
-                                CoggingValue = (LastCoggingValue << 16) + Convert.ToInt16(DrvRes.ParamDict[0x0F6B]["Value"]);
+                                CoggingValue = (LastCoggingValue << 16) + Convert.ToInt16(DrvRes.ParamDict[ParamIdx.EncValue]["Value"]);
                                 CoggingData.Append(EncBackupCount + "," + CoggingValue + "\r\n");
                             }
-                            LastCoggingValue = Convert.ToInt32(DrvRes.ParamDict[0x0F6B]["Value"]);
+                            LastCoggingValue = Convert.ToInt32(DrvRes.ParamDict[ParamIdx.EncValue]["Value"]);
                         }
                         // The row is found by position in the table, not by Index. This only works
                         // while the encoder items follow the Pn items in order.
-                        EncParaRecord.Table.Rows[EncItemStartIndex + EncBackupCount]["Value"] = Convert.ToInt32(DrvRes.ParamDict[0x0F6B]["Value"]);
+                        EncParaRecord.Table.Rows[EncItemStartIndex + EncBackupCount]["Value"] = Convert.ToInt32(DrvRes.ParamDict[ParamIdx.EncValue]["Value"]);
                         // The range includes count, so count + 1 words are read. For example, the
                         // compensation table takes addresses 252 to 4347. That is 4096 words,
                         // ending just before the next block.
@@ -399,29 +399,29 @@ namespace OpenGuide
                 case ENCSTATE.CMD:
                     cmd = (ushort)((ch == 0) ? ENC1WRITECMD : ENC2WRITECMD);
 
-                    Servo.WriteParam(0x0F6A, (startAddr + EncBackupCount));
+                    Servo.WriteParam(ParamIdx.EncAddress, (startAddr + EncBackupCount));
                     System.Threading.Thread.Sleep(10);
 
                     // Takes the value by position in EncParaRecord, which is sorted by Index. Item
                     // n therefore goes to address startAddr + n.
-                    Servo.WriteParam(0x0F6B, Convert.ToInt32(EncParaRecord[EncBackupCount]["Value"]));
+                    Servo.WriteParam(ParamIdx.EncValue, Convert.ToInt32(EncParaRecord[EncBackupCount]["Value"]));
                     System.Threading.Thread.Sleep(10);
 
-                    Servo.WriteParam(0x0F69, cmd);
+                    Servo.WriteParam(ParamIdx.EncCmd, cmd);
                     System.Threading.Thread.Sleep(10);
 
-                    DrvRes.ParamDict[0x0F69]["State"] = 1;
+                    DrvRes.ParamDict[ParamIdx.EncCmd]["State"] = 1;
                     EncStateFlag = ENCSTATE.READ;
                     break;
                 case ENCSTATE.READ:
-                    Servo.ReadParam(0x0F6A);
-                    Servo.ReadParam(0x0F69);
+                    Servo.ReadParam(ParamIdx.EncAddress);
+                    Servo.ReadParam(ParamIdx.EncCmd);
                     EncStateFlag = ENCSTATE.CHECK;
                     break;
                 case ENCSTATE.CHECK:
-                    if (Convert.ToInt16(DrvRes.ParamDict[0x0F69]["State"]) == 0 &&
-                        Convert.ToInt16(DrvRes.ParamDict[0x0F69]["Value"]) == 0 &&
-                        Convert.ToInt16(DrvRes.ParamDict[0x0F6A]["Value"]) == (startAddr + EncBackupCount))
+                    if (Convert.ToInt16(DrvRes.ParamDict[ParamIdx.EncCmd]["State"]) == 0 &&
+                        Convert.ToInt16(DrvRes.ParamDict[ParamIdx.EncCmd]["Value"]) == 0 &&
+                        Convert.ToInt16(DrvRes.ParamDict[ParamIdx.EncAddress]["Value"]) == (startAddr + EncBackupCount))
                     {
                         TimeOutCnt = 0;
                         if (EncBackupCount == count)
@@ -457,14 +457,14 @@ namespace OpenGuide
                             entrance = 0;
                             break;
                     }
-                    Servo.WriteParam(0x0F69, entrance);
+                    Servo.WriteParam(ParamIdx.EncCmd, entrance);
                     EncStateFlag = ENCSTATE.FINISH;
                     break;
                 // Reads the command register on every tick until the drive reports it as 0. Only
                 // then is the operation finished and the controls enabled again.
                 case ENCSTATE.FINISH:
-                    Servo.ReadParam(0x0F69);
-                    if (Convert.ToInt16(DrvRes.ParamDict[0x0F69]["State"]) == 0 && Convert.ToInt16(DrvRes.ParamDict[0x0F69]["Value"]) == 0)
+                    Servo.ReadParam(ParamIdx.EncCmd);
+                    if (Convert.ToInt16(DrvRes.ParamDict[ParamIdx.EncCmd]["State"]) == 0 && Convert.ToInt16(DrvRes.ParamDict[ParamIdx.EncCmd]["Value"]) == 0)
                     {
                         TimeOutCnt++;
                         EncStateFlag = ENCSTATE.NONE;

@@ -323,7 +323,7 @@ namespace OpenGuide
         {
             if (this.DrvRes.DrvIsConnected && this.DrvRes.DrvHasAlarm)
             {
-                this.DrvRes.Servo.WriteParam(new UARTData32[] { new UARTData32(0x0f10, 0), new UARTData32(0x0f42, 1) });
+                this.DrvRes.Servo.WriteParam(new UARTData32[] { new UARTData32(ParamIdx.AuxMode, 0), new UARTData32(ParamIdx.ALReset, 1) });
             }
         }
     
@@ -394,11 +394,11 @@ namespace OpenGuide
             foreach (UARTData data in list)
             {
                 this.DrvRes.SyncUpdateParam(data);
-                if (data.Index == 0x0a00)
+                if (data.Index == ParamIdx.CurrAL)
                 {
                     this.UpdateAlarmStatus();
                 }
-                else if (data.Index == 0x0d00)
+                else if (data.Index == ParamIdx.DrvVer)
                 {
                     this.statusStripVersion.Visible = true;
                     // The version is a plain integer split by a custom format string. For example,
@@ -430,7 +430,7 @@ namespace OpenGuide
         {
             if (this.DrvRes.DrvHasAlarm)
             {
-                int AL = Convert.ToInt32(this.DrvRes.ParamDict[0x0a00]["Value"]);
+                int AL = Convert.ToInt32(this.DrvRes.ParamDict[ParamIdx.CurrAL]["Value"]);
                 switch (AL)
                 {
                     // An alarm flag with a zero code means the code has not been read yet, so a
@@ -475,9 +475,9 @@ namespace OpenGuide
                 this.menuStripUpdateEnc.Enabled = true;
                 this.GUIRes.DeviceToolStrip.Enabled = true;
                 this.UpdateAlarmStatus();
-                this.DrvRes.Servo.ReadParam(new ushort[] { 0x0f6a });
-                this.DrvRes.Servo.ReadParam(new ushort[] { 0x0f69 });
-                this.DrvRes.Servo.ReadParam(new ushort[] { 0x0f6b });
+                this.DrvRes.Servo.ReadParam(new ushort[] { ParamIdx.EncAddress });
+                this.DrvRes.Servo.ReadParam(new ushort[] { ParamIdx.EncCmd });
+                this.DrvRes.Servo.ReadParam(new ushort[] { ParamIdx.EncValue });
             }
             else
             {
@@ -504,7 +504,7 @@ namespace OpenGuide
         {
             if (hasAlarm)
             {
-                this.DrvRes.Servo.ReadParam(new ushort[] { 0x0a00 });
+                this.DrvRes.Servo.ReadParam(new ushort[] { ParamIdx.CurrAL });
             }
             base.BeginInvoke(new MethodInvoker(this.UpdateAlarmStatus));
         }

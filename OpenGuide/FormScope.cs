@@ -541,12 +541,12 @@ namespace OpenGuide
                 this.ScopeCtrl.ChIndex.Add(drv.ParamDict[paramIndex]);
                 index++;
             }
-            this.ScopeCtrl.PWMFreq = drv.ParamDict[0x0642];
-            this.ScopeCtrl.Divide = drv.ParamDict[0x0C01];
-            this.ScopeCtrl.Enable = drv.ParamDict[0x0C02];
-            this.ScopeCtrl.WatchDog = drv.ParamDict[0x0C03];
-            this.ScopeCtrl.DrvVer = drv.ParamDict[0x0D00];
-            this.ScopeCtrl.DSPDataPeriod = drv.ParamDict[0x0D43];
+            this.ScopeCtrl.PWMFreq = drv.ParamDict[ParamIdx.PWMFreq];
+            this.ScopeCtrl.Divide = drv.ParamDict[ParamIdx.SC_Divide];
+            this.ScopeCtrl.Enable = drv.ParamDict[ParamIdx.SC_Enable];
+            this.ScopeCtrl.WatchDog = drv.ParamDict[ParamIdx.SC_WatchDog];
+            this.ScopeCtrl.DrvVer = drv.ParamDict[ParamIdx.DrvVer];
+            this.ScopeCtrl.DSPDataPeriod = drv.ParamDict[ParamIdx.DSPDataPeriod];
             // Saved settings are written into the channel parameters before the controller
             // initializes, so the controller starts from the restored channel configuration.
             this.RecoverSetting();
@@ -912,7 +912,7 @@ namespace OpenGuide
                 return;
 
             // Sine-error compensation is refused while parameter 0x022A is non-zero.
-            if (Convert.ToInt16(drvRes.ParamDict[0x022A]["Value"]) != 0)
+            if (Convert.ToInt16(drvRes.ParamDict[ParamIdx.DoubleFeedback]["Value"]) != 0)
             {
                 switch (Settings.Default.Main_Language)
                 {

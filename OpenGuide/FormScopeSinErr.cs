@@ -122,11 +122,11 @@ namespace OpenGuide
 
                     // This writes the unlock value to 0x0F00 until it reads back 1. After 100
                     // tries (about 11 s) it gives up.
-                    while (Convert.ToInt16(m_DrvRes.ParamDict[(ushort)0x0F00]["Value"]) != 1)
+                    while (Convert.ToInt16(m_DrvRes.ParamDict[ParamIdx.PermPW]["Value"]) != 1)
                     {
-                        m_Driver.WriteParam(0x0F00, 5566);
+                        m_Driver.WriteParam(ParamIdx.PermPW, 5566);
                         Thread.Sleep(10);
-                        m_Driver.ReadParam(new ushort[] { 0x0F00 });
+                        m_Driver.ReadParam(new ushort[] { ParamIdx.PermPW });
                         System.Threading.Thread.Sleep(100);
                         if (m_nConnectErrorCount >= 100)
                         {
@@ -227,12 +227,12 @@ namespace OpenGuide
             {
                 return;
             }
-            if (Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0900]["value"]) == 0) //第一回授無訊號
+            if (Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.Enc1Type]["value"]) == 0) //第一回授無訊號
             {
                 AlarmShow("無第一回授");
                 return;
             }
-            if (Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0900]["value"]) != 13) //第一回授非新代編碼器
+            if (Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.Enc1Type]["value"]) != 13) //第一回授非新代編碼器
             {
                 AlarmShow("第一回授非新代編碼器");
                 return;
@@ -261,17 +261,17 @@ namespace OpenGuide
             {
                 return;
             }
-            if (Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0900]["value"]) == 0) //第一回授無訊號
+            if (Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.Enc1Type]["value"]) == 0) //第一回授無訊號
             {
                 AlarmShow("無第一回授");
                 return;
             }
-            if (Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0920]["value"]) == 0) //第二回授無訊號
+            if (Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.Enc2Type]["value"]) == 0) //第二回授無訊號
             {
                 AlarmShow("無第二回授");
                 return;
             }
-            if (Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0920]["value"]) != 13) //第二回授非新代編碼器
+            if (Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.Enc2Type]["value"]) != 13) //第二回授非新代編碼器
             {
                 AlarmShow("第二回授非新代編碼器");
                 return;
@@ -299,17 +299,17 @@ namespace OpenGuide
             {
                 return;
             }
-            if (Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0900]["value"]) != 0) //第一回授未關閉
+            if (Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.Enc1Type]["value"]) != 0) //第一回授未關閉
             {
                 AlarmShow("請關閉第一回授");
                 return;
             }
-            if (Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0920]["value"]) == 0) //第二回授無訊號
+            if (Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.Enc2Type]["value"]) == 0) //第二回授無訊號
             {
                 AlarmShow("無第二回授");
                 return;
             }
-            if (Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0920]["value"]) != 13) //第二回授非新代編碼器
+            if (Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.Enc2Type]["value"]) != 13) //第二回授非新代編碼器
             {
                 AlarmShow("第二回授非新代編碼器");
                 return;
@@ -336,19 +336,19 @@ namespace OpenGuide
                 case CompasationCase.FirstControlFirstTune:
                     // This writes 0 to the register for the active feedback before the gains are
                     // saved.
-                    m_Driver.WriteParam(0x090C, 0);
+                    m_Driver.WriteParam(ParamIdx.Enc1ParameterProtect, 0);
                     break;
                 case CompasationCase.SecondControlSecondTune:
                 case CompasationCase.FirstControlSecondTune:
-                    m_Driver.WriteParam(0x092C, 0);
+                    m_Driver.WriteParam(ParamIdx.Enc2ParameterProtect, 0);
                     break;
             }
             System.Threading.Thread.Sleep(10);
-            m_nPos_KP = Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0102]["Value"]);
-            m_nSPD_KP = Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0100]["Value"]);
-            m_nSpeedLoopIntTimeConst = Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0101]["Value"]);
-            m_nSpeedFilterTimeConst = Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0308]["Value"]);
-            m_nTorqueIntTimeConst = Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0401]["Value"]);
+            m_nPos_KP = Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.Pos_KP]["Value"]);
+            m_nSPD_KP = Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.SPD_KP]["Value"]);
+            m_nSpeedLoopIntTimeConst = Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.SpeedLoopIntTimeConst]["Value"]);
+            m_nSpeedFilterTimeConst = Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.SpeedFilterTimeConst]["Value"]);
+            m_nTorqueIntTimeConst = Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.TorqueIntTimeConst]["Value"]);
 
             if (m_nPos_KP == 0 || m_nSPD_KP == 0 || m_nSpeedLoopIntTimeConst == 0 || m_nSpeedFilterTimeConst == 0 || m_nTorqueIntTimeConst == 0)
             {
@@ -356,15 +356,15 @@ namespace OpenGuide
                 return false;
             }
 
-            m_Driver.WriteParam(0x0102, 0x64);
+            m_Driver.WriteParam(ParamIdx.Pos_KP, 0x64);
             System.Threading.Thread.Sleep(10);
-            m_Driver.WriteParam(0x0100, 0x64);
+            m_Driver.WriteParam(ParamIdx.SPD_KP, 0x64);
             System.Threading.Thread.Sleep(10);
-            m_Driver.WriteParam(0x0101, 15915);
+            m_Driver.WriteParam(ParamIdx.SpeedLoopIntTimeConst, 15915);
             System.Threading.Thread.Sleep(10);
-            m_Driver.WriteParam(0x0308, 1);
+            m_Driver.WriteParam(ParamIdx.SpeedFilterTimeConst, 1);
             System.Threading.Thread.Sleep(10);
-            m_Driver.WriteParam(0x0401, 1);
+            m_Driver.WriteParam(ParamIdx.TorqueIntTimeConst, 1);
             System.Threading.Thread.Sleep(10);
 
             return true;
@@ -375,11 +375,11 @@ namespace OpenGuide
             switch (m_SinErrCompastionCase)
             {
                 case CompasationCase.FirstControlFirstTune:
-                    m_Driver.WriteParam(0x0910, 1);
+                    m_Driver.WriteParam(ParamIdx.Enc1SinErr_Enable, 1);
                     break;
                 case CompasationCase.SecondControlSecondTune:
                 case CompasationCase.FirstControlSecondTune:
-                    m_Driver.WriteParam(0x0930, 1);
+                    m_Driver.WriteParam(ParamIdx.Enc2SinErr_Enable, 1);
                     break;
             }
             System.Threading.Thread.Sleep(10);
@@ -390,11 +390,11 @@ namespace OpenGuide
             switch (m_SinErrCompastionCase)
             {
                 case CompasationCase.FirstControlFirstTune:
-                    m_Driver.WriteParam(0x0910, 0);
+                    m_Driver.WriteParam(ParamIdx.Enc1SinErr_Enable, 0);
                     break;
                 case CompasationCase.SecondControlSecondTune:
                 case CompasationCase.FirstControlSecondTune:
-                    m_Driver.WriteParam(0x0930, 0);
+                    m_Driver.WriteParam(ParamIdx.Enc2SinErr_Enable, 0);
                     break;
             }
             System.Threading.Thread.Sleep(10);
@@ -407,17 +407,17 @@ namespace OpenGuide
         private bool InputEncKey()
         {
             m_nConnectErrorCount = 0;
-            while (Convert.ToInt16(m_DrvRes.ParamDict[(ushort)0x0F68]["Value"]) != 3)
+            while (Convert.ToInt16(m_DrvRes.ParamDict[ParamIdx.EncKey]["Value"]) != 3)
             {
-                m_Driver.WriteParam(0x0F68, (int)0x208);
+                m_Driver.WriteParam(ParamIdx.EncKey, (int)0x208);
                 System.Threading.Thread.Sleep(10);
-                m_Driver.ReadParam(new ushort[] { 0x0F68 });
-                m_Driver.WriteParam(0x0F68, (int)0x226);
+                m_Driver.ReadParam(new ushort[] { ParamIdx.EncKey });
+                m_Driver.WriteParam(ParamIdx.EncKey, (int)0x226);
                 System.Threading.Thread.Sleep(10);
-                m_Driver.ReadParam(new ushort[] { 0x0F68 });
-                m_Driver.WriteParam(0x0F68, (int)0x15BE);
+                m_Driver.ReadParam(new ushort[] { ParamIdx.EncKey });
+                m_Driver.WriteParam(ParamIdx.EncKey, (int)0x15BE);
                 System.Threading.Thread.Sleep(10);
-                m_Driver.ReadParam(new ushort[] { 0x0F68 });
+                m_Driver.ReadParam(new ushort[] { ParamIdx.EncKey });
                 System.Threading.Thread.Sleep(100);
                 if (m_nConnectErrorCount >= 100)
                 {
@@ -465,30 +465,30 @@ namespace OpenGuide
                 case CompasationCase.FirstControlSecondTune:
                     // With the first loop closed and tuning on the second feedback, the jog speed
                     // is scaled by nG2/nXn. For example, 1000 rpm with 2/1 gives 2000.
-                    double nXn = Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x020A]["value"]);
-                    double nG2 = Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x020C]["value"]);
+                    double nXn = Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.Motor_Gear]["value"]);
+                    double nG2 = Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.Screw_Gear]["value"]);
                     nRotorSpeed = Convert.ToInt32(m_nRotorSpeed * nG2 / nXn);
                     break;
             }
-            m_Driver.WriteParam(0x0304, nRotorSpeed);
+            m_Driver.WriteParam(ParamIdx.JOG_Speed, nRotorSpeed);
             System.Threading.Thread.Sleep(10);
 
             GetEncoderPolarity();
             // The jog direction is reversed when the 0x020 setting and the encoder polarity
             // disagree.
-            if (((int)m_DrvRes.ParamDict[(ushort)0x020]["Value"] == 1 && m_isEncoderPolarity == false) ||
-                ((int)m_DrvRes.ParamDict[(ushort)0x020]["Value"] == 0 && m_isEncoderPolarity == true))
+            if (((int)m_DrvRes.ParamDict[ParamIdx.ControllerPolar]["Value"] == 1 && m_isEncoderPolarity == false) ||
+                ((int)m_DrvRes.ParamDict[ParamIdx.ControllerPolar]["Value"] == 0 && m_isEncoderPolarity == true))
             {
                 nJogSign = -1;
             }
-            m_Driver.WriteParam(0x0F11, nJogSign);
+            m_Driver.WriteParam(ParamIdx.JOG_Dir, nJogSign);
             System.Threading.Thread.Sleep(10);
 
-            m_Driver.WriteParam(0x0F10, 1);
+            m_Driver.WriteParam(ParamIdx.AuxMode, 1);
             System.Threading.Thread.Sleep(10);
 
-            int nMotorPoleNum = Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x070E]["value"]);
-            int nAccTime = Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0306]["value"]);
+            int nMotorPoleNum = Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.MotHighSpeed]["value"]);
+            int nAccTime = Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.AccMax]["value"]);
             // The ramp allowance is nRotorSpeed / 0x070E value · 0x0306 value, plus 1000 ms. For
             // example, 1000 / 8 · 10 + 1000 = 2250 ms. With the defaults the motor then runs 2250
             // + 10000 + 2·2000 = 16250 ms.
@@ -505,7 +505,7 @@ namespace OpenGuide
                 pastTime = gap.TotalMilliseconds;
             } while (pastTime <= nJogTimeExeptNoneJogTime + m_nJogTime + 2 * m_nJogTimeBuffer);
 
-            m_Driver.WriteParam(0x0F10, 0);
+            m_Driver.WriteParam(ParamIdx.AuxMode, 0);
 
             // After the jog stops, this waits the same allowance for the motor to settle before
             // the scope is stopped.
@@ -528,14 +528,14 @@ namespace OpenGuide
                 default:
                     break;
                 case CompasationCase.FirstControlFirstTune:
-                    if (Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x021]["value"]) == 1)
+                    if (Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.Enc1Polar]["value"]) == 1)
                     {
                         m_isEncoderPolarity = true;
                     }
                     break;
                 case CompasationCase.SecondControlSecondTune:
                 case CompasationCase.FirstControlSecondTune:
-                    if (Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x022]["value"]) == 1)
+                    if (Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.Enc2Polar]["value"]) == 1)
                     {
                         m_isEncoderPolarity = true;
                     }
@@ -603,14 +603,14 @@ namespace OpenGuide
 
             //平均值計算
             double nAverageQue = 0;
-            if ((int)m_DrvRes.ParamDict[(ushort)0x020]["Value"] == 1 && m_isEncoderPolarity == true)
+            if ((int)m_DrvRes.ParamDict[ParamIdx.ControllerPolar]["Value"] == 1 && m_isEncoderPolarity == true)
             {
                 for (int i1 = 0; i1 < m_ChDataSourceQuene[0].Length; i1++)
                 {
                     nAverageQue = nAverageQue + (-m_ChDataSourceQuene[0].YData[i1]);
                 }
             }
-            else if ((int)m_DrvRes.ParamDict[(ushort)0x020]["Value"] == 0 && m_isEncoderPolarity == true)
+            else if ((int)m_DrvRes.ParamDict[ParamIdx.ControllerPolar]["Value"] == 0 && m_isEncoderPolarity == true)
             {
                 for (int i2 = 0; i2 < m_ChDataSourceQuene[0].Length; i2++)
                 {
@@ -629,11 +629,11 @@ namespace OpenGuide
             //數據整理
             for (int i4 = 0; i4<m_ChDataSourceQuene[0].Length ;i4++)
             {
-                if ((int)m_DrvRes.ParamDict[(ushort)0x020]["Value"] == 1 && m_isEncoderPolarity == true)
+                if ((int)m_DrvRes.ParamDict[ParamIdx.ControllerPolar]["Value"] == 1 && m_isEncoderPolarity == true)
                 {
                     m_InputDataList.Add((-m_ChDataSourceQuene[0].YData[i4] - m_DataAverage) * (-2 * Math.PI) / 60); // Turn to rad/s
                 }
-                else if ((int)m_DrvRes.ParamDict[(ushort)0x020]["Value"] == 0 && m_isEncoderPolarity == true)
+                else if ((int)m_DrvRes.ParamDict[ParamIdx.ControllerPolar]["Value"] == 0 && m_isEncoderPolarity == true)
                 {
                     m_InputDataList.Add((-m_ChDataSourceQuene[0].YData[i4] - m_DataAverage) * (-2 * Math.PI) / 60); // Turn to rad/s
                 }
@@ -705,7 +705,7 @@ namespace OpenGuide
                 nRotorSpeedEndSum = nRotorSpeedEndSum + (int)m_ChDataSourceQuene[0].YData[m_ChDataSourceQuene[0].Length - 1 - i];
             }
 
-            if ((int)m_DrvRes.ParamDict[(ushort)0x020]["Value"] == 1 && m_isEncoderPolarity == true)
+            if ((int)m_DrvRes.ParamDict[ParamIdx.ControllerPolar]["Value"] == 1 && m_isEncoderPolarity == true)
             {
                 //檢查運轉方向值與回授符號是否一致!
                 if (Math.Abs(((nRotorSpeedStartSum / CommandMs) + m_nRotorSpeed)) > 10)
@@ -717,7 +717,7 @@ namespace OpenGuide
                     return false;
                 }
             }
-            else if ((int)m_DrvRes.ParamDict[(ushort)0x020]["Value"] == 0 && m_isEncoderPolarity == true)
+            else if ((int)m_DrvRes.ParamDict[ParamIdx.ControllerPolar]["Value"] == 0 && m_isEncoderPolarity == true)
             {
                 //檢查運轉方向值與回授符號是否一致!
                 if (Math.Abs(((nRotorSpeedStartSum / CommandMs) + m_nRotorSpeed)) > 10)
@@ -767,10 +767,10 @@ namespace OpenGuide
         {
             // These are read after MachingTunningParameterSet, so they hold the temporary tuning
             // values the capture ran with.
-            m_EncSinErrTuning.nSPD_LoopGain = Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0100]["value"]);
-            m_EncSinErrTuning.nSpeedLoopIntTimeConst = Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0101]["value"]);
-            m_EncSinErrTuning.nSpeedFilterTimeConst = Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0308]["value"]);
-            m_EncSinErrTuning.nTorqueIntTimeConst = Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0401]["value"]);
+            m_EncSinErrTuning.nSPD_LoopGain = Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.SPD_KP]["value"]);
+            m_EncSinErrTuning.nSpeedLoopIntTimeConst = Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.SpeedLoopIntTimeConst]["value"]);
+            m_EncSinErrTuning.nSpeedFilterTimeConst = Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.SpeedFilterTimeConst]["value"]);
+            m_EncSinErrTuning.nTorqueIntTimeConst = Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.TorqueIntTimeConst]["value"]);
             m_szEncMotOffsetLowBit = null;
             m_szEncMotOffsetHighBit = null;
 
@@ -872,11 +872,11 @@ namespace OpenGuide
                 default:
                     break;
                 case CompasationCase.FirstControlFirstTune:
-                    m_EncoderResolution = Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0902]["value"]);
+                    m_EncoderResolution = Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.Enc1Resolution]["value"]);
                     break;
                 case CompasationCase.SecondControlSecondTune:
                 case CompasationCase.FirstControlSecondTune:
-                    m_EncoderResolution = Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0922]["value"]);
+                    m_EncoderResolution = Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.Enc2Resolution]["value"]);
                     break;
             }
         }
@@ -932,7 +932,7 @@ namespace OpenGuide
             // The two reversed cases use 360 − angle so the reference turns the same way as the
             // negated speed data from SortOutDataFromScope. The branch test must stay identical to
             // the one used there.
-            if ((int)m_DrvRes.ParamDict[(ushort)0x020]["Value"] == 1 && m_isEncoderPolarity == true)
+            if ((int)m_DrvRes.ParamDict[ParamIdx.ControllerPolar]["Value"] == 1 && m_isEncoderPolarity == true)
             {
                 for (int i = 0; i < m_InverseDataList.Count; i++)
                 {
@@ -963,7 +963,7 @@ namespace OpenGuide
                     }
                 }
             }
-            else if ((int)m_DrvRes.ParamDict[(ushort)0x020]["Value"] == 0 && m_isEncoderPolarity == true)
+            else if ((int)m_DrvRes.ParamDict[ParamIdx.ControllerPolar]["Value"] == 0 && m_isEncoderPolarity == true)
             {
                 for (int i = 0; i < m_InverseDataList.Count; i++)
                 {
@@ -1168,17 +1168,17 @@ namespace OpenGuide
                 switch (m_nProcess)
                 {
                     case 1:
-                        m_Driver.WriteParam(0x0F6A, m_nReadWriteAddress);
+                        m_Driver.WriteParam(ParamIdx.EncAddress, m_nReadWriteAddress);
                         System.Threading.Thread.Sleep(10);
-                        m_DrvRes.ParamDict[(ushort)0x0F6A]["State"] = 1;
-                        m_Driver.WriteParam(0x0F69, m_ReadCommand);
+                        m_DrvRes.ParamDict[ParamIdx.EncAddress]["State"] = 1;
+                        m_Driver.WriteParam(ParamIdx.EncCmd, m_ReadCommand);
                         System.Threading.Thread.Sleep(10);
-                        m_DrvRes.ParamDict[(ushort)0x0F69]["State"] = 1;
+                        m_DrvRes.ParamDict[ParamIdx.EncCmd]["State"] = 1;
                         m_nProcess++;
                         m_ReadWriteTimer.Enabled = true;
                         break;
                     case 2:
-                        if (Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0F69]["State"]) == 0 && Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0F6A]["State"]) == 0)
+                        if (Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.EncCmd]["State"]) == 0 && Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.EncAddress]["State"]) == 0)
                         {
                             m_nProcess++;
                         }
@@ -1189,22 +1189,22 @@ namespace OpenGuide
                         m_ReadWriteTimer.Enabled = true;
                         break;
                     case 3:
-                        m_Driver.ReadParam(new ushort[] { 0x0F69 });
-                        m_Driver.ReadParam(new ushort[] { 0x0F6B });
+                        m_Driver.ReadParam(new ushort[] { ParamIdx.EncCmd });
+                        m_Driver.ReadParam(new ushort[] { ParamIdx.EncValue });
                         System.Threading.Thread.Sleep(10);
-                        if (Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0F69]["Value"]) == 0)
+                        if (Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.EncCmd]["Value"]) == 0)
                         {
                             m_nConnectErrorCount = 0;
                             switch (m_nReadWriteAddress)
                             {
                                 case 0x077:
-                                    m_szEncMotOffsetHighBit = m_DrvRes.ParamDict[(ushort)0x0F6B]["Value"].ToString();
+                                    m_szEncMotOffsetHighBit = m_DrvRes.ParamDict[ParamIdx.EncValue]["Value"].ToString();
                                     m_nReadWriteAddress++;
                                     m_nProcess = 1;
                                     m_ReadWriteTimer.Enabled = true;
                                     break;
                                 case 0x078:
-                                    m_szEncMotOffsetLowBit = m_DrvRes.ParamDict[(ushort)0x0F6B]["Value"].ToString();
+                                    m_szEncMotOffsetLowBit = m_DrvRes.ParamDict[ParamIdx.EncValue]["Value"].ToString();
                                     m_nProcess = 0;
                                     m_BigwaveCompensationThread = null;
                                     m_BigWaveCalFlag = BigWaveCalFlag.ReadPitchErrOffset;
@@ -1212,7 +1212,7 @@ namespace OpenGuide
                                     m_BigwaveCompensationThread.Start();
                                     break;
                                 case 0x0FC:
-                                    m_szPitchErrOffset = m_DrvRes.ParamDict[(ushort)0x0F6B]["Value"].ToString();
+                                    m_szPitchErrOffset = m_DrvRes.ParamDict[ParamIdx.EncValue]["Value"].ToString();
                                     m_nProcess = 0;
                                     m_BigwaveCompensationThread = null;
                                     m_BigWaveCalFlag = BigWaveCalFlag.Calculate;
@@ -1255,30 +1255,30 @@ namespace OpenGuide
                 switch (m_nProcess)
                 {
                     case 1:
-                        m_Driver.WriteParam(0x0F6A, m_nReadWriteAddress);
+                        m_Driver.WriteParam(ParamIdx.EncAddress, m_nReadWriteAddress);
                         System.Threading.Thread.Sleep(10);
                         // Setting State to 1 marks the value as pending. Step 2 moves on only when
                         // all these entries read 0 again.
-                        m_DrvRes.ParamDict[(ushort)0x0F6A]["State"] = 1;
-                        m_Driver.WriteParam(0x0F6B, m_nWriteValue);
+                        m_DrvRes.ParamDict[ParamIdx.EncAddress]["State"] = 1;
+                        m_Driver.WriteParam(ParamIdx.EncValue, m_nWriteValue);
                         System.Threading.Thread.Sleep(10);
-                        m_DrvRes.ParamDict[(ushort)0x0F6B]["State"] = 1;
+                        m_DrvRes.ParamDict[ParamIdx.EncValue]["State"] = 1;
                         switch(m_SinErrCompastionCase)
                         {
                             case CompasationCase.FirstControlFirstTune:
                             case CompasationCase.SecondControlSecondTune:
-                                m_Driver.WriteParam(0x0F69, 0x02);
+                                m_Driver.WriteParam(ParamIdx.EncCmd, 0x02);
                                 break;
                             case CompasationCase.FirstControlSecondTune:
-                                m_Driver.WriteParam(0x0F69, 0x0c);
+                                m_Driver.WriteParam(ParamIdx.EncCmd, 0x0c);
                                 break;
                         }
 
-                        m_DrvRes.ParamDict[(ushort)0x0F69]["State"] = 1;
+                        m_DrvRes.ParamDict[ParamIdx.EncCmd]["State"] = 1;
                         m_nProcess++;
                         break;
                     case 2:
-                        if (Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0F69]["State"]) == 0 && Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0F6A]["State"]) == 0 && Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0F6B]["State"]) == 0)
+                        if (Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.EncCmd]["State"]) == 0 && Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.EncAddress]["State"]) == 0 && Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.EncValue]["State"]) == 0)
                         {
                             m_nProcess++;
                         }
@@ -1288,9 +1288,9 @@ namespace OpenGuide
                         }
                         break;
                     case 3:
-                        m_Driver.ReadParam(new ushort[] { 0x0F69 });
+                        m_Driver.ReadParam(new ushort[] { ParamIdx.EncCmd });
                         System.Threading.Thread.Sleep(10);
-                        if (Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0F69]["Value"]) == 0)
+                        if (Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.EncCmd]["Value"]) == 0)
                         {
                             if(m_nReadWriteAddress == 0x075)
                             {
@@ -1311,17 +1311,17 @@ namespace OpenGuide
                         {
                             case CompasationCase.FirstControlFirstTune:
                             case CompasationCase.SecondControlSecondTune:
-                                m_Driver.WriteParam(0x0F69, 0x03);
+                                m_Driver.WriteParam(ParamIdx.EncCmd, 0x03);
                                 break;
                             case CompasationCase.FirstControlSecondTune:
-                                m_Driver.WriteParam(0x0F69, 0x0d);
+                                m_Driver.WriteParam(ParamIdx.EncCmd, 0x0d);
                                 break;
                         }
-                        m_DrvRes.ParamDict[(ushort)0x0F69]["State"] = 1;
+                        m_DrvRes.ParamDict[ParamIdx.EncCmd]["State"] = 1;
                         m_nProcess++;
                         break;
                     case 5:
-                        if (Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0F69]["State"]) != 0)
+                        if (Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.EncCmd]["State"]) != 0)
                         {
                             m_nProcess--;
                         }
@@ -1331,9 +1331,9 @@ namespace OpenGuide
                         }
                         break;
                     case 6:
-                        m_Driver.ReadParam(new ushort[] { 0x0F69 });
+                        m_Driver.ReadParam(new ushort[] { ParamIdx.EncCmd });
                         System.Threading.Thread.Sleep(10);
-                        if (Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0F69]["Value"]) == 0)
+                        if (Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.EncCmd]["Value"]) == 0)
                         {
                             m_nProcess = 0;
                             m_ReadWriteFlag = ReadWriteFlag.InitialPitchErrCompasationTable;
@@ -1364,28 +1364,28 @@ namespace OpenGuide
                 switch (m_nProcess)
                 {
                     case 1:
-                        m_Driver.WriteParam(0x0F6A, 0x3FFF);
+                        m_Driver.WriteParam(ParamIdx.EncAddress, 0x3FFF);
                         System.Threading.Thread.Sleep(10);
-                        m_DrvRes.ParamDict[(ushort)0x0F6A]["State"] = 1;
-                        m_Driver.WriteParam(0x0F6B, 0x3F);
+                        m_DrvRes.ParamDict[ParamIdx.EncAddress]["State"] = 1;
+                        m_Driver.WriteParam(ParamIdx.EncValue, 0x3F);
                         System.Threading.Thread.Sleep(10);
-                        m_DrvRes.ParamDict[(ushort)0x0F6B]["State"] = 1;
+                        m_DrvRes.ParamDict[ParamIdx.EncValue]["State"] = 1;
                         switch (m_SinErrCompastionCase)
                         {
                             case CompasationCase.FirstControlFirstTune:
                             case CompasationCase.SecondControlSecondTune:
-                                m_Driver.WriteParam(0x0F69, 0x02);
+                                m_Driver.WriteParam(ParamIdx.EncCmd, 0x02);
                                 break;
                             case CompasationCase.FirstControlSecondTune:
-                                m_Driver.WriteParam(0x0F69, 0x0c);
+                                m_Driver.WriteParam(ParamIdx.EncCmd, 0x0c);
                                 break;
                         }
-                        m_DrvRes.ParamDict[(ushort)0x0F69]["State"] = 1;
+                        m_DrvRes.ParamDict[ParamIdx.EncCmd]["State"] = 1;
                         m_nProcess++;
                         m_ReadWriteTimer.Enabled = true;
                         break;
                     case 2:
-                        if (Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0F69]["State"]) == 0 && Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0F6A]["State"]) == 0 && Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0F6B]["State"]) == 0)
+                        if (Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.EncCmd]["State"]) == 0 && Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.EncAddress]["State"]) == 0 && Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.EncValue]["State"]) == 0)
                         {
                             m_nProcess++;
                             m_ReadWriteTimer.Enabled = true;
@@ -1397,9 +1397,9 @@ namespace OpenGuide
                         }
                         break;
                     case 3:
-                        m_Driver.ReadParam(new ushort[] { 0x0F69 });
+                        m_Driver.ReadParam(new ushort[] { ParamIdx.EncCmd });
                         System.Threading.Thread.Sleep(10);
-                        if (Convert.ToInt32(m_DrvRes.ParamDict[(ushort)0x0F69]["Value"]) == 0)
+                        if (Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.EncCmd]["Value"]) == 0)
                         {
                             m_nProcess = 0;
                             m_nConnectErrorCount = 0;
@@ -1520,23 +1520,23 @@ namespace OpenGuide
             m_Driver.AlarmDetected -= AlarmDetectedEvent;
             if (m_nPos_KP != 0)
             {
-                m_Driver.WriteParam(0x0102, m_nPos_KP);
+                m_Driver.WriteParam(ParamIdx.Pos_KP, m_nPos_KP);
                 System.Threading.Thread.Sleep(10);
-                m_Driver.WriteParam(0x0100, m_nSPD_KP);
+                m_Driver.WriteParam(ParamIdx.SPD_KP, m_nSPD_KP);
                 System.Threading.Thread.Sleep(10);
-                m_Driver.WriteParam(0x0101, m_nSpeedLoopIntTimeConst);
+                m_Driver.WriteParam(ParamIdx.SpeedLoopIntTimeConst, m_nSpeedLoopIntTimeConst);
                 System.Threading.Thread.Sleep(10);
-                m_Driver.WriteParam(0x0308, m_nSpeedFilterTimeConst);
+                m_Driver.WriteParam(ParamIdx.SpeedFilterTimeConst, m_nSpeedFilterTimeConst);
                 System.Threading.Thread.Sleep(10);
-                m_Driver.WriteParam(0x0401, m_nTorqueIntTimeConst);
+                m_Driver.WriteParam(ParamIdx.TorqueIntTimeConst, m_nTorqueIntTimeConst);
                 System.Threading.Thread.Sleep(10);
                 m_nPos_KP = 0;
             }
-            m_Driver.WriteParam(0x0F10, 0);
+            m_Driver.WriteParam(ParamIdx.AuxMode, 0);
             System.Threading.Thread.Sleep(10);
-            m_Driver.WriteParam(0x0F68, 0);
+            m_Driver.WriteParam(ParamIdx.EncKey, 0);
             System.Threading.Thread.Sleep(10);
-            m_Driver.WriteParam(0x0F00, 0);
+            m_Driver.WriteParam(ParamIdx.PermPW, 0);
             System.Threading.Thread.Sleep(10);
 
             switch (szAlarm)
