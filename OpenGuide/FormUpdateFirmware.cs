@@ -797,19 +797,19 @@ namespace OpenGuide
             #endregion
 
             #region Erase flash
-            if (!SendCommand(0x20, FuncTool.getBurnInTarget(BurnInUnit[BurnInUnitCnt], SelectBurnInTarget, CPUNo))) {
+            if (!SendCommand(FUL_CMD.InitBurnIn, FuncTool.getBurnInTarget(BurnInUnit[BurnInUnitCnt], SelectBurnInTarget, CPUNo))) {
                 return;
             }
             ulong resp = 0;
             while (resp == 0) {
-                if (!SendCommand(0x0101, 0, 50000, out resp)) {
+                if (!SendCommand(FUL_CMD.CheckFinish, FUL_CHECK_FINISH.Init, 50000, out resp)) {
                     return;
                 }
             }
             #endregion
 
             #region Update file size to k7
-            if (!SendCommand(0x22, (ulong)BurnInUnit[BurnInUnitCnt].ImageStream.Count)) {
+            if (!SendCommand(FUL_CMD.SetCodeSize, (ulong)BurnInUnit[BurnInUnitCnt].ImageStream.Count)) {
                 return;
             }
             PBlabel2.SetLineColor(2, PBlabel2.ForeColor);
@@ -882,13 +882,13 @@ namespace OpenGuide
             #region Check if file is completely programmed
             ulong resp = 0;
             while (resp == 0) {
-                if (!SendCommand(0x0101, 1, 5000, out resp)) {
+                if (!SendCommand(FUL_CMD.CheckFinish, FUL_CHECK_FINISH.BurnIn, 5000, out resp)) {
                     return;
                 }
             }
 
             //set new fw version
-            if (!SendCommand(0x21, (ulong)FuncTool.getBurnInVer(BurnInUnit[BurnInUnitCnt]))) {
+            if (!SendCommand(FUL_CMD.FinishBurnIn, FuncTool.getBurnInVer(BurnInUnit[BurnInUnitCnt]))) {
                 return;
             }
             #endregion
@@ -929,7 +929,7 @@ namespace OpenGuide
                 }
 
                 //set wait Reset
-                if (!SendCommand(0x1, 5566, false)) {
+                if (!SendCommand(FUL_CMD.RebootSys, 5566, false)) {
                     InfoTextBox.SelectionColor = Color.DarkRed;
                     InfoTextBox.AppendText(LCDriver.ErrorMessage + Environment.NewLine);
                 }
@@ -1079,8 +1079,8 @@ namespace OpenGuide
             while (LoadRetryErrCtn-- > 0) {
                 progressBar1.Value += 1;
                 LCDriver.Open(921600);
-                SendCommand(0x100, 0, 500, out data, false);
-                if (data == 1) {
+                SendCommand(FUL_CMD.CheckMode, 0, 500, out data, false);
+                if (data == FUL_DRIVE_MODE.Boot) {
                     progressBar1.Value += 1;
                     SendCommand(0xF100, Idx_BootLoaderVer - DevInfoBase, 500, out data, false);
                     BootLoaderVer = (ushort)data;
