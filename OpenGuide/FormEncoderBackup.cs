@@ -82,8 +82,8 @@ namespace OpenGuide
 
             // The Encoder 1 and Encoder 2 choices can only be picked when the matching code passed
             // in is 13. For any other value that channel stays disabled.
-            rdbEncoder1.Enabled = (Enc1 == 13) ? true : false;
-            rdbEncoder2.Enabled = (Enc2 == 13) ? true : false;
+            rdbEncoder1.Enabled = Enc1 == 13;
+            rdbEncoder2.Enabled = Enc2 == 13;
         }
         #endregion
         #region FormEncoderBackup Initialization

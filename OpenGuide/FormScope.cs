@@ -554,7 +554,7 @@ namespace OpenGuide
         }
         private void InitializeScopeUIComponent()
         {
-            this.Screen1.ChannelSource = (ChQuene[])this.ScopeCtrl.ChSource;
+            this.Screen1.ChannelSource = this.ScopeCtrl.ChSource;
             this.scopeStopCondition1.ChannelSource = this.ScopeCtrl.ChSource;
             this.ChPanel = new ScopeChPanel[] { this.scopeChPanel1, this.scopeChPanel2, this.scopeChPanel3, this.scopeChPanel4 };
             for (int i = 0; i < this.ChPanel.Length; i++)
@@ -687,8 +687,7 @@ namespace OpenGuide
 
         private void Screen1_MouseMove(object sender, MouseEventArgs e)
         {
-            double ChCursorX = this.Screen1.ChCursorX;
-            this.textBoxCursorTime.Text = ChCursorX.ToString("0.##");
+            this.textBoxCursorTime.Text = this.Screen1.ChCursorX.ToString("0.##");
         }
 
         private void BandWidth_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -864,7 +863,7 @@ namespace OpenGuide
         {
             // The FFT view is created once and reused on later clicks.
             if (this.FormFFT == null)
-                this.FormFFT = new FormScopeFFT((ChQuene[])this.ScopeCtrl.ChSource, this.GUIRes);
+                this.FormFFT = new FormScopeFFT(this.ScopeCtrl.ChSource, this.GUIRes);
             double Xmax = this.Screen1.GraphPane.XAxis.Scale.Max;
             double Xmin = this.Screen1.GraphPane.XAxis.Scale.Min;
             // CreateFFT may adjust the range through the ref arguments, and the adjusted range is
@@ -880,7 +879,7 @@ namespace OpenGuide
         private void toolStripBode_Click(object sender, EventArgs e)
         {
             if (this.FormBode == null)
-                this.FormBode = new FormScopeBode((ChQuene[])this.ScopeCtrl.ChSource, this.GUIRes, this.drvRes);
+                this.FormBode = new FormScopeBode(this.ScopeCtrl.ChSource, this.GUIRes, this.drvRes);
             double Xmax = this.Screen1.GraphPane.XAxis.Scale.Max;
             double Xmin = this.Screen1.GraphPane.XAxis.Scale.Min;
             this.FormBode.CreateBode(ref Xmin, ref Xmax);
@@ -984,16 +983,16 @@ namespace OpenGuide
             switch (this.FormSinErr.m_SinErrCompastionCase)
             {
                 case CompasationCase.FirstControlFirstTune:
-                    this.scopeChPanel1.LoadFavoriteCh((UInt16)0x0D27);
-                    this.scopeChPanel2.LoadFavoriteCh((UInt16)0x0D24);
+                    this.scopeChPanel1.LoadFavoriteCh(0x0D27);
+                    this.scopeChPanel2.LoadFavoriteCh(0x0D24);
                     break;
                 case CompasationCase.FirstControlSecondTune:
-                    this.scopeChPanel1.LoadFavoriteCh((UInt16)0x0D3F);
-                    this.scopeChPanel2.LoadFavoriteCh((UInt16)0x0D3D);
+                    this.scopeChPanel1.LoadFavoriteCh(0x0D3F);
+                    this.scopeChPanel2.LoadFavoriteCh(0x0D3D);
                     break;
                 case CompasationCase.SecondControlSecondTune:
-                     this.scopeChPanel1.LoadFavoriteCh((UInt16)0x0D27);
-                     this.scopeChPanel2.LoadFavoriteCh((UInt16)0x0D24);
+                     this.scopeChPanel1.LoadFavoriteCh(0x0D27);
+                     this.scopeChPanel2.LoadFavoriteCh(0x0D24);
                      break;
             }
         }

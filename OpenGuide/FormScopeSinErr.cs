@@ -409,13 +409,13 @@ namespace OpenGuide
             m_nConnectErrorCount = 0;
             while (Convert.ToInt16(m_DrvRes.ParamDict[ParamIdx.EncKey]["Value"]) != 3)
             {
-                m_Driver.WriteParam(ParamIdx.EncKey, (int)0x208);
+                m_Driver.WriteParam(ParamIdx.EncKey, 0x208);
                 System.Threading.Thread.Sleep(10);
                 m_Driver.ReadParam(new ushort[] { ParamIdx.EncKey });
-                m_Driver.WriteParam(ParamIdx.EncKey, (int)0x226);
+                m_Driver.WriteParam(ParamIdx.EncKey, 0x226);
                 System.Threading.Thread.Sleep(10);
                 m_Driver.ReadParam(new ushort[] { ParamIdx.EncKey });
-                m_Driver.WriteParam(ParamIdx.EncKey, (int)0x15BE);
+                m_Driver.WriteParam(ParamIdx.EncKey, 0x15BE);
                 System.Threading.Thread.Sleep(10);
                 m_Driver.ReadParam(new ushort[] { ParamIdx.EncKey });
                 System.Threading.Thread.Sleep(100);
@@ -492,7 +492,7 @@ namespace OpenGuide
             // The ramp allowance is nRotorSpeed / 0x070E value · 0x0306 value, plus 1000 ms. For
             // example, 1000 / 8 · 10 + 1000 = 2250 ms. With the defaults the motor then runs 2250
             // + 10000 + 2·2000 = 16250 ms.
-            int nJogTimeExeptNoneJogTime = Convert.ToInt32((double)nRotorSpeed / (double)nMotorPoleNum * nAccTime) + 1000;
+            int nJogTimeExeptNoneJogTime = Convert.ToInt32((double)nRotorSpeed / nMotorPoleNum * nAccTime) + 1000;
 
             StartScope();
 
@@ -1059,7 +1059,7 @@ namespace OpenGuide
             double WcTs = 2 * Math.PI * Hz;
             // Ts is read from channel 0's sampling time in ms. A different sampling time changes
             // every filter corner.
-            double mTimes = ((double) m_ChTimeBufferQuene[0].SamplingTime) / 1000;
+            double mTimes = m_ChTimeBufferQuene[0].SamplingTime / 1000;
             double Exp1 = Math.Exp(-1 * WcTs * mTimes);
             nQue = MixedData + Exp1 * (nQue - MixedData);
             return nQue;
@@ -1073,13 +1073,13 @@ namespace OpenGuide
         /// </summary>
         private double CompleteInversed_Diff_Function_GH(double DataIn, double DataIn1, double DataIn2, double DataQue, double DataQue2)
         {
-            double mTimes = ((double) m_ChTimeBufferQuene[0].SamplingTime) / 1000;
+            double mTimes = m_ChTimeBufferQuene[0].SamplingTime / 1000;
             // The gain parameter is scaled by 0.1 and then by 2π. For example, the temporary value
             // 0x64 (100) gives 10·2π ≈ 62.8.
-            double Velocity_Kp = ((double) m_EncSinErrTuning.nSPD_LoopGain) * 0.1 * (2 * Math.PI);
+            double Velocity_Kp = m_EncSinErrTuning.nSPD_LoopGain * 0.1 * (2 * Math.PI);
             // The integral time parameter is in 0.01 ms steps. For example, 15915 gives 159.15 ms,
             // which is 0.15915 s.
-            double Velocity_Ti = ((double)m_EncSinErrTuning.nSpeedLoopIntTimeConst) * 0.01 / 1000;
+            double Velocity_Ti = m_EncSinErrTuning.nSpeedLoopIntTimeConst * 0.01 / 1000;
             double Velocity_Vibf = 2.5;
             double filerfreqw = Velocity_Vibf * 2 * Math.PI;
             double A0 = Velocity_Ti;

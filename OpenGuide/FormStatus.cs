@@ -229,11 +229,10 @@ namespace OpenGuide
                     }
                 case 3:
                     {
-                        DataTable VerInfo = new DataTable();
                         // Setting RowFilter here replaces the State <> 0 filter, so the tables
                         // below take every matching row, not only the pending ones.
                         this.ReadWrite.RowFilter = BackupVerInfoGroup;
-                        VerInfo = this.ReadWrite.ToTable("VerInfo", false, new string[] { "DescriptionDisplay", "Value", "Unit" });
+                        DataTable VerInfo = this.ReadWrite.ToTable("VerInfo", false, new string[] { "DescriptionDisplay", "Value", "Unit" });
                         VerInfo.Columns.Add("Version", typeof(String));
                         for (int i = 0; i < VerInfo.Rows.Count; i++)
                         {
@@ -251,9 +250,8 @@ namespace OpenGuide
                         VerInfo.Columns.Remove("Value");
                         VerInfo.Columns.Remove("Unit");
 
-                        DataTable Status = new DataTable();
                         this.ReadWrite.RowFilter = BackupStatusGroup;
-                        Status = this.ReadWrite.ToTable("Status", false, new string[] { "IndexDescription", "DescriptionDisplay", "Value", "Unit" });
+                        DataTable Status = this.ReadWrite.ToTable("Status", false, new string[] { "IndexDescription", "DescriptionDisplay", "Value", "Unit" });
                         Status.Columns["IndexDescription"].ColumnName = "Index";
                         Status.Columns["DescriptionDisplay"].ColumnName = "Description";
 

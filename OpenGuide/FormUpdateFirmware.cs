@@ -98,7 +98,6 @@ namespace OpenGuide
             foreach (XmlNode node in root.SelectNodes("Item")) {
                 BaudRateTable.Add(Convert.ToInt32(node.InnerText));
             }
-            xmlTable = null;
             #endregion
 
             #region Init UI
@@ -1256,7 +1255,7 @@ namespace OpenGuide
 
         private void checkBox2_CheckedChanged(object sender, EventArgs e)
         {
-            comboBox2.Enabled = (checkBox2.Checked) ? true : false;
+            comboBox2.Enabled = checkBox2.Checked;
         }
 
         private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)

@@ -30,8 +30,7 @@ namespace OpenGuide
         /// </summary>
         public static ushort getVer(string Ver)
         {
-            String[] Ver_Split = new string[3];
-            Ver_Split = Ver.Split('.');
+            String[] Ver_Split = Ver.Split('.');
             int Ver_Part1 = Convert.ToInt16(Ver_Split[0]);
             int Ver_Part2 = Convert.ToInt16(Ver_Split[1]);
             int Ver_Part3 = Convert.ToInt16(Ver_Split[2]);
@@ -140,7 +139,7 @@ namespace OpenGuide
             UInt64 BurnInTarget = 0;
             if (unit.FwKeyVal != null)
             {
-                BurnInTarget = (UInt64)(uint)(unit.ModHwLoc << 24 | unit.CmpntType << 16 | unit.ModType);
+                BurnInTarget = (uint)(unit.ModHwLoc << 24 | unit.CmpntType << 16 | unit.ModType);
             }
             else if (selectTarg == "SL0_CPU" && CPUNo == 1)
             {
