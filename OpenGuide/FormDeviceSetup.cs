@@ -293,7 +293,7 @@ namespace OpenGuide
             {
                 // Any event other than Close (both the connected and the disconnected value) is
                 // treated as an error and shown as a notification.
-                if ((e.EventType != ConnectEeventType.Close) && (e.EventType != ConnectEeventType.Close))
+                if (e.EventType != ConnectEeventType.Close)
                 {
                     ExtCtrl.Component.TaskBarNotifier.ShowMsg("Warning", e.ErrorMessage);
                 }

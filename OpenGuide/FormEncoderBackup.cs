@@ -56,7 +56,7 @@ namespace OpenGuide
         DataView EncParaRecord;
         StringBuilder EncoderData = new StringBuilder();
         StringBuilder CoggingData = new StringBuilder();
-        int EncCateLisStartIndex;
+        int EncCateListStartIndex;
         int EncItemStartIndex;
         ushort nEncTestCH;
 
@@ -114,7 +114,7 @@ namespace OpenGuide
             DataView itemList = new DataView(ParaSet.Tables["Item"], "Parent.Name in" + ParamGroup, "Index", DataViewRowState.CurrentRows);
             // The Pn-0 to Pn-10 groups are 17 categories, so the encoder categories take
             // Category_Id 17 and up.
-            EncCateLisStartIndex = 17;
+            EncCateListStartIndex = 17;
             // The encoder items are appended after every existing Pn item. Their table row
             // position is this count plus the offset within the encoder block. The backup relies
             // on this when it writes values back by row.
@@ -134,7 +134,7 @@ namespace OpenGuide
                     Cate["Name"] = "E" + (i + CATESTARTNUM);
                     Cate["Description"] = "MMI::DriverParameter::CALLENO::11" + (i + CATESTARTNUM);
                     Cate["DescriptionDisplay"] = "Encoder Back up Parameter";
-                    Cate["Category_Id"] = i + EncCateLisStartIndex;
+                    Cate["Category_Id"] = i + EncCateListStartIndex;
                     cateList.Table.Rows.Add(Cate);
 
                     for (int j = 0; j < ITEMPERPAGE; j++)
@@ -161,7 +161,7 @@ namespace OpenGuide
                         Item["DescriptionDisplay"] = "Encoder Back up Parameter";
                         Item["Range"] = "-32767~32767";
                         Item["DisplayFormat"] = "Decimal";
-                        Item["Category_Id"] = i + EncCateLisStartIndex;
+                        Item["Category_Id"] = i + EncCateListStartIndex;
                         itemList.Table.Rows.Add(Item);
                     }
                 }

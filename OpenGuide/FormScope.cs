@@ -466,8 +466,8 @@ namespace OpenGuide
             InitializeScopeContoller(drvRes);
             InitializeScopeUIComponent();
             InitializeScopeEvent();
-            drvRes.UserAuthority_Changed += new EventHandler(UserAuthority_Chagned);
-            ExtCtrl.Data.LanguageRes.CurrentCultureUIChanged += new EventHandler(CultrueUIChangedEvent);
+            drvRes.UserAuthority_Changed += new EventHandler(UserAuthority_Changed);
+            ExtCtrl.Data.LanguageRes.CurrentCultureUIChanged += new EventHandler(CultureUIChangedEvent);
             this.BindingSource();
             this.drvRes = drvRes;
             // Turning off the cross-thread check lets events raised off the UI thread update
@@ -731,13 +731,13 @@ namespace OpenGuide
                 this.Screen1.DrawScreen_RealTime();
         }
 
-        private void CultrueUIChangedEvent(object sender, EventArgs e)
+        private void CultureUIChangedEvent(object sender, EventArgs e)
         {
             for (int i = 0; i < this.ChPanel.Length; i++)
                 this.ChPanel[i].RefreshList();
         }
 
-        private void UserAuthority_Chagned(object sender, EventArgs e)
+        private void UserAuthority_Changed(object sender, EventArgs e)
         {
             for (int i = 0; i < this.ChPanel.Length; i++)
                 this.ChPanel[i].ReloadItem();

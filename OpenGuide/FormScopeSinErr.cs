@@ -207,7 +207,7 @@ namespace OpenGuide
                     break;
 
                 case BigWaveCalFlag.Finish:
-                    LoadPerviousParameterSetting();
+                    LoadPreviousParameterSetting();
                     break;
             }
             
@@ -487,12 +487,12 @@ namespace OpenGuide
             m_Driver.WriteParam(ParamIdx.AuxMode, 1);
             System.Threading.Thread.Sleep(10);
 
-            int nMotorPoleNum = Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.MotHighSpeed]["value"]);
+            int nMotHighSpeed = Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.MotHighSpeed]["value"]);
             int nAccTime = Convert.ToInt32(m_DrvRes.ParamDict[ParamIdx.AccMax]["value"]);
-            // The ramp allowance is nRotorSpeed / 0x070E value · 0x0306 value, plus 1000 ms. For
+            // The ramp allowance is nRotorSpeed / nMotHighSpeed · nAccTime, plus 1000 ms. For
             // example, 1000 / 8 · 10 + 1000 = 2250 ms. With the defaults the motor then runs 2250
             // + 10000 + 2·2000 = 16250 ms.
-            int nJogTimeExeptNoneJogTime = Convert.ToInt32((double)nRotorSpeed / nMotorPoleNum * nAccTime) + 1000;
+            int nJogTimeExeptNoneJogTime = Convert.ToInt32((double)nRotorSpeed / nMotHighSpeed * nAccTime) + 1000;
 
             StartScope();
 
@@ -848,7 +848,7 @@ namespace OpenGuide
         /// </summary>
         private void GetEncMotOffset()
         {
-            GetEncoderResoultion();
+            GetEncoderResolution();
 
             m_szEncMotOffsetHighBit = Convert.ToString(Convert.ToInt32(m_szEncMotOffsetHighBit), 2);
             m_szEncMotOffsetLowBit = Convert.ToString(Convert.ToInt32(m_szEncMotOffsetLowBit), 2);
@@ -865,7 +865,7 @@ namespace OpenGuide
         /// <summary>
         /// The resolution comes from the parameter for the feedback being tuned.
         /// </summary>
-        private void GetEncoderResoultion()
+        private void GetEncoderResolution()
         {
             switch (m_SinErrCompastionCase)
             {
@@ -892,7 +892,7 @@ namespace OpenGuide
                     GetInverseData_CompleteGH();
                     break;
                 case CompasationCase.FirstControlSecondTune:
-                    GetInveerseData_H();
+                    GetInverseData_H();
                     break;
             }
         }
@@ -1129,7 +1129,7 @@ namespace OpenGuide
         /// In the FirstControlSecondTune case the ripple is used as captured, with no inverse
         /// filtering.
         /// </summary>
-        private void GetInveerseData_H()
+        private void GetInverseData_H()
         {
             m_InverseDataList = new List<double>();
 
@@ -1482,7 +1482,7 @@ namespace OpenGuide
         /// <summary>
         /// Restoration happens inside AlarmShow, and the alarm handler is detached afterwards.
         /// </summary>
-        private void LoadPerviousParameterSetting()
+        private void LoadPreviousParameterSetting()
         {
             AlarmShow("補償成功");    
             m_Driver.AlarmDetected -= AlarmDetectedEvent;

@@ -49,7 +49,7 @@ namespace OpenGuide
         {
             this.Driver = drvRes.Servo;
             this.GUIRes = guiRes;
-            drvRes.UserAuthority_Changed += UserAuthority_Chagned;
+            drvRes.UserAuthority_Changed += UserAuthority_Changed;
 
             // This view is shared by the backup steps, which change its RowFilter at each step.
             ReadWrite = new DataView(drvRes.ParamSet.Tables["Item"],
@@ -419,7 +419,7 @@ namespace OpenGuide
             this.GUIRes.FileBtn_Open.Enabled = true;
         }
 
-        private void UserAuthority_Chagned(object sender, EventArgs e)
+        private void UserAuthority_Changed(object sender, EventArgs e)
         {
 
         }

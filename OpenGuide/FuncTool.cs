@@ -382,7 +382,7 @@ namespace OpenGuide
                     {
                         var unit = module.Elements("Unit");
                         ushort ModVer = FuncTool.getVer(module.Attribute("version").Value);
-                        ushort ini = 0;
+                        ushort matchCount = 0;
                         for (ushort i = 0; i < DeviceInfo.Mod[mIdx].CmpntNum; i++)
                         {
                             foreach (var Unit in unit)
@@ -400,15 +400,15 @@ namespace OpenGuide
                                     BurnInUnit[BurnInUnitNum + i].ModNewFwVer = ModVer;
                                     BurnInUnit[BurnInUnitNum + i].CmpntNewFwVer = CmpntVer;
                                     BurnInUnit[BurnInUnitNum + i].FilePath = imagePath;
-                                    ini++;
+                                    matchCount++;
                                 }
                             }
                         }
                         // A module is accepted only when every one of its components found an
                         // image in this Module element. Partial matches are dropped.
-                        if (ini == DeviceInfo.Mod[mIdx].CmpntNum)
+                        if (matchCount == DeviceInfo.Mod[mIdx].CmpntNum)
                         {
-                            BurnInUnitNum += ini;
+                            BurnInUnitNum += matchCount;
                         }
                     }
                 }
@@ -428,8 +428,8 @@ namespace OpenGuide
 
                 // Bootloader updates always target the two drive board CPUs in SLOT0, regardless
                 // of what the device reported.
-                ushort num = 2;
-                for (int i = 0; i < num; i++)
+                ushort cpuNum = 2;
+                for (int i = 0; i < cpuNum; i++)
                 {
                     BurnInUnit[i].FwKeyVal = "MD4_SERVO_LOADER_01_CPU0" + Convert.ToString(i + 1);
                     BurnInUnit[i].ModHwLoc = 1;
@@ -442,8 +442,8 @@ namespace OpenGuide
                 {
                     var unit = module.Elements("Unit");
                     ushort ModVer = FuncTool.getVer(module.Attribute("version").Value);
-                    ushort ini = 0;
-                    for (ushort i = 0; i < num; i++)
+                    ushort matchCount = 0;
+                    for (ushort i = 0; i < cpuNum; i++)
                     {
                         foreach (var Unit in unit)
                         {
@@ -458,15 +458,15 @@ namespace OpenGuide
                                 BurnInUnit[i].ModNewFwVer = ModVer;
                                 BurnInUnit[i].CmpntNewFwVer = LoaderVer;
                                 BurnInUnit[i].FilePath = imagePath;
-                                ini++;
+                                matchCount++;
                             }
                         }
                     }
                     // Both loader images must match within one Module element, or none of them
                     // count.
-                    if (ini == num)
+                    if (matchCount == cpuNum)
                     {
-                        BurnInUnitNum += ini;
+                        BurnInUnitNum += matchCount;
                     }
                 }
 
