@@ -119,7 +119,7 @@ namespace ScopeLib
             {
                 // The chart is rebuilt only for a non-empty source; a null or empty array leaves
                 // the existing curves in place, but the appearance is still reapplied.
-                this.InitilaizeChartComponent(ChSource = value);
+                this.InitializeChartComponent(ChSource = value);
                 InitializeChartAppearance();
             }
         }
@@ -152,7 +152,7 @@ namespace ScopeLib
             ChYAxes.Add(GraphPane.YAxis);
             ChYAxes.Add(GraphPane.Y2Axis);
         }
-        private void InitilaizeChartComponent(ChQuene[] chSrc)
+        private void InitializeChartComponent(ChQuene[] chSrc)
         {
             int i;
             if (chSrc == null || chSrc.Length == 0)
@@ -472,7 +472,7 @@ namespace ScopeLib
                 {
                     // X values above int.MaxValue are skipped because the index calculation
                     // converts to a 32-bit int.
-                    if (x > 2147483647)
+                    if (x > int.MaxValue)
                         continue;
                     // The sample interval is estimated from the first nine points and used to
                     // guess the index under the cursor directly instead of searching.
