@@ -202,7 +202,7 @@ namespace SerialDriverLib
             {
                 if (RecvMode == RECVMODE.RecvHeader)
                 {
-                    Header.Station = (byte)(RxBuffer[0] & 0x1F);
+                    Header.Station = (byte)(RxBuffer[0] & UART_HEAD_MASK.Station);
 
                     // A byte whose low five bits do not match the station is skipped one at a time
                     // to find the next packet.
@@ -212,15 +212,15 @@ namespace SerialDriverLib
                         continue;
                     }
 
-                    Header.Mode = (UARTHeader.MODECHANNEL)(RxBuffer[0] & 0xE0);
-                    Header.DataNum = (byte)(RxBuffer[1] & 0x1F);
-                    Header.DataType = (byte)(RxBuffer[1] & 0x20);
-                    Header.Alarm = (RxBuffer[1] & 0x80) > 0;
+                    Header.Mode = (UARTHeader.MODECHANNEL)(RxBuffer[0] & UART_HEAD_MASK.Mode);
+                    Header.DataNum = (byte)(RxBuffer[1] & UART_HEAD_MASK.DataNum);
+                    Header.DataType = (byte)(RxBuffer[1] & UART_HEAD_MASK.DataType);
+                    Header.Alarm = (RxBuffer[1] & UART_HEAD_MASK.Alarm) > 0;
 
                     //包接收完成大小为：两个头字节 + 数据个数 * (16位索引 + 16/32位数据) + 2个CRC字节
                     RxPackageSize = Header.Mode < UARTHeader.MODECHANNEL.CH0 ?
-                        (2 * (Header.DataNum * ((Header.DataType >> 5) + 2) + 2)) :
-                        (2 * (Header.DataNum * ((Header.DataType >> 5) + 1) + 3)); //通道数据包为：模式/长度/时间戳(2byte)/数据/CRC
+                        (2 * (Header.DataNum * ((Header.DataType >> UART_HEAD_SHIFT.DataType) + 2) + 2)) :
+                        (2 * (Header.DataNum * ((Header.DataType >> UART_HEAD_SHIFT.DataType) + 1) + 3)); //通道数据包为：模式/长度/时间戳(2byte)/数据/CRC
                     RecvMode = RECVMODE.RecvData;
                 }
                 //判断一下缓冲区是否够不够一个包的长度

@@ -391,7 +391,7 @@ namespace SerialDriverLib
             lock (this)
             {
                 TxBuffer.Add(SerialDriver.DrvStation);
-                TxBuffer.Add((byte)(Size | 32));
+                TxBuffer.Add((byte)(Size | UART_HEAD_MASK.DataType));
 
                 for (int i = Start; i < Start + Size; i++)
                 {
@@ -409,8 +409,8 @@ namespace SerialDriverLib
             lock (this)
             {
                 // Bit 5 set on the station byte marks a write, unlike reads.
-                TxBuffer.Add((byte)(SerialDriver.DrvStation | 32));
-                TxBuffer.Add((byte)(Size | 32));
+                TxBuffer.Add((byte)(SerialDriver.DrvStation | UART_MODE.NormalWrite));
+                TxBuffer.Add((byte)(Size | UART_HEAD_MASK.DataType));
 
                 for (int i = Start; i < Start + Size; i++)
                 {
@@ -430,16 +430,16 @@ namespace SerialDriverLib
                 bool sended = true;
                 // Splits the request into full packets plus a remainder, stopping at the first
                 // packet that fails to send; 3 indices give 3 packets.
-                int crcCount = Index.Length / MaxTxLength32;
+                int packetCount = Index.Length / MaxTxLength32;
                 int remainCount = Index.Length % MaxTxLength32;
 
-                for (int i = 0; i < crcCount && sended != false; ++i)
+                for (int i = 0; i < packetCount && sended != false; ++i)
                     sended = TxPackage(Index, i * MaxTxLength32, MaxTxLength32);
 
                 if (remainCount > 0)
                 {
                     if (sended)
-                        sended = TxPackage(Index, crcCount * MaxTxLength32, remainCount);
+                        sended = TxPackage(Index, packetCount * MaxTxLength32, remainCount);
                 }
 
                 return sended;
@@ -453,16 +453,16 @@ namespace SerialDriverLib
             if (Data.Length > MaxTxLength32)
             {
                 bool sended = true;
-                int crcCount = Data.Length / MaxTxLength32;
+                int packetCount = Data.Length / MaxTxLength32;
                 int remainCount = Data.Length % MaxTxLength32;
 
-                for (int i = 0; i < crcCount && sended != false; ++i)
+                for (int i = 0; i < packetCount && sended != false; ++i)
                     sended = TxPackage(Data, i * MaxTxLength32, MaxTxLength32);
 
                 if (remainCount > 0)
                 {
                     if (sended)
-                        sended = TxPackage(Data, crcCount * MaxTxLength32, remainCount);
+                        sended = TxPackage(Data, packetCount * MaxTxLength32, remainCount);
                 }
 
                 return sended;
@@ -512,7 +512,7 @@ namespace SerialDriverLib
         {
             Int32[] data = new Int32[Header.DataNum];
             int i, rxidx;
-            if (Header.DataType == 32) //32位传一个数
+            if (Header.DataType == UART_HEAD_MASK.DataType) //32位传一个数
             {
                 for (i = 0, rxidx = 0 + 4; i < Header.DataNum; i++, rxidx += 4)
                     data[i] = RxBuffer[rxidx] | (RxBuffer[rxidx + 1] << 8) | (RxBuffer[rxidx + 2] << 16) | (RxBuffer[rxidx + 3] << 24);
@@ -535,7 +535,7 @@ namespace SerialDriverLib
             var Data = new UARTData[Header.DataNum];
 
             int i, rxidx;
-            if (Header.DataType == 32) //32位传一个数
+            if (Header.DataType == UART_HEAD_MASK.DataType) //32位传一个数
             {
                 for (i = 0, rxidx = 2; i < Header.DataNum; i++, rxidx += 2 + 4)
                 {
@@ -548,7 +548,7 @@ namespace SerialDriverLib
                 for (i = 0, rxidx = 2; i < Header.DataNum; i++, rxidx += 2 + 2)
                 {
                     Data[i].Index = (UInt16)(RxBuffer[rxidx] | (RxBuffer[rxidx + 1] << 8));
-                    Data[i].Data = (Int32)(RxBuffer[rxidx + 2] | (RxBuffer[rxidx + 3] << 8));
+                    Data[i].Data = RxBuffer[rxidx + 2] | (RxBuffer[rxidx + 3] << 8);
                 }
             }
 
