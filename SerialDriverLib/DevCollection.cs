@@ -146,7 +146,7 @@ namespace SerialDriverLib
                 CurrDev = DevTable[DevName];
                 CurrDev.DevConnected = DevConnectedEvent;
                 CurrDev.AlarmDetected = AlarmDetectedEvent;
-                CurrDev.RecvParameters = RecvNorPacktEvent;//收到参数传回有效数据时出发的回调函数
+                CurrDev.RecvParameters = RecvNormalPacketEvent;//收到参数传回有效数据时出发的回调函数
                 CurrDev.RecvChannelData = RecvChannelDataPacketEvent;//收到通道数据包
                 return CurrDev;
             }
@@ -191,7 +191,7 @@ namespace SerialDriverLib
         /// Each forwarder checks for null, so events from the selected device are dropped when no
         /// caller has subscribed.
         /// </summary>
-        private void RecvNorPacktEvent(UARTData[] sender, UARTEventArgs e)
+        private void RecvNormalPacketEvent(UARTData[] sender, UARTEventArgs e)
         {
             if (RecvParameters != null)
                 RecvParameters(sender, e);

@@ -145,7 +145,7 @@ namespace SerialDriverLib
         {
             this.SerialPort1.PortName = this.PortName;
             this.SerialPort1.BaudRate = baudrate;
-            this.SerialPort1.DataBits = (int)8;
+            this.SerialPort1.DataBits = 8;
 
             this.SerialPort1.Parity = Parity.None;
             // Two stop bits, eight data bits and no parity; the drive side must use the same
@@ -227,7 +227,7 @@ namespace SerialDriverLib
             if (!SetBootModePin(BootMode, PinNo)) return false;
             {
                 if ((BootMode == FUL_BOOTMODE.BOOTMODE_FLASH)
-                 && (!this.FUL_SendCommand(FUL_CMD.RebootSys, 0u, (int)5000, out resp))) return false;
+                 && (!this.FUL_SendCommand(FUL_CMD.RebootSys, 0u, 5000, out resp))) return false;
 
 
                 if (BootMode == FUL_BOOTMODE.BOOTMODE_UART)
